@@ -108,7 +108,7 @@ internal partial class Module1
 
 	internal static unsafe COutStream* WriteIpAddress(COutStream* stream, cIP_Addr* address, [MarshalAs(UnmanagedType.U1)] bool zeroPadding)
 	{
-		return afu(stream, address, 0, zeroPadding);
+		return WriteIpAddress(stream, address, 0, zeroPadding);
 	}
 
 	internal static unsafe int CompareIpv6(cIPv6_Addr* address, cIPv6_Addr* other)
@@ -180,7 +180,67 @@ internal partial class Module1
 	internal static unsafe bool ParseIpv6(cIPv6_Addr* address, sbyte* stringPtr)
 	{
 		// A null string yields false without parsing.
-		return stringPtr != null && agc(address, (void*)stringPtr, strlen(stringPtr));
+		return stringPtr != null && ParseIpv6(address, (void*)stringPtr, strlen(stringPtr));
+	}
+
+	/// <summary>
+	/// Up to eight groups of one to four hex digits separated by ':'. One "::" stands for the run
+	/// of zero groups that the text leaves out.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool ParseIpv6(cIPv6_Addr* address, void* stringPtr, uint stringLen)
+	{
+		sbyte* str = (sbyte*)stringPtr;
+		uint* groups = stackalloc uint[8];
+		uint count = 0u;
+		uint gap = 9u;
+		uint i = 0u;
+		if (stringLen >= 2u && str[0] == ':' && str[1] == ':')
+		{
+			gap = 0u;
+			i = 2u;
+		}
+		while (i < stringLen)
+		{
+			uint digits = 0u;
+			while (i + digits < stringLen && IsHexDigit(str[i + digits]))
+			{
+				digits++;
+			}
+			if (digits < 1u || digits > 4u || count == 8u || !hexbuffer_to_digit(str + i, digits, groups + count))
+			{
+				return false;
+			}
+			count++;
+			i += digits;
+			if (i < stringLen && str[i] != ':')
+			{
+				return false;
+			}
+			if (i < stringLen && ++i == stringLen)
+			{
+				return false;
+			}
+			if (i < stringLen && str[i] == ':')
+			{
+				if (gap != 9u)
+				{
+					return false;
+				}
+				gap = count;
+				i++;
+			}
+		}
+		if (gap == 9u ? count != 8u : count > 7u)
+		{
+			return false;
+		}
+		IPv6Addr_Clear(address);
+		for (uint n = 0u; n < count; n++)
+		{
+			SetIpv6Word(address, n < gap ? n : n + 8u - count, (ushort)groups[n]);
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -190,21 +250,21 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void FillSocketFromIp6Header(cIP6HDR* header, cIPxSOCKET* socket)
 	{
-		acx((cIP_Addr*)socket, (cIPv6_Addr*)((byte*)header + 8));
-		acx((cIP_Addr*)((byte*)socket + 17), (cIPv6_Addr*)((byte*)header + 24));
-		byte* payload = acq(header);
-		uint payloadLen = acd(header);
-		eIPv6_NextHeader nextHeader = ach(header);
+		IPAddr_SetIPv6((cIP_Addr*)socket, (cIPv6_Addr*)((byte*)header + 8));
+		IPAddr_SetIPv6((cIP_Addr*)((byte*)socket + 17), (cIPv6_Addr*)((byte*)header + 24));
+		byte* payload = IP6Hdr_GetPayload(header);
+		uint payloadLen = IP6Hdr_GetPayloadLength(header);
+		eIPv6_NextHeader nextHeader = IP6Hdr_GetNextHeader(header);
 		*((sbyte*)socket + 35) = (sbyte)(nextHeader == eIPv6_NextHeader.NH_FRAGMENT ? 1 : 0);
 		if (*((byte*)socket + 35) != 0)
 		{
 			cIP6HDR_Frag* frag = (cIP6HDR_Frag*)payload;
 			*((sbyte*)socket + 34) = (sbyte)GetFragNextHeader(frag);
 			*(int*)((byte*)socket + 36) = (int)GetFragIdentification(frag);
-			// The transport header is looked for after the fragment header only when acs accepts
-			// it. In that case the 8-byte fragment header is skipped and its next-header value is
+			// The transport header is looked for after the fragment header only in a first
+			// fragment. In that case the 8-byte fragment header is skipped and its next-header value is
 			// used as the protocol.
-			if (acs(frag))
+			if (IP6FragHdr_IsFirstFragment(frag))
 			{
 				nextHeader = GetFragNextHeader(frag);
 				payload += 8;
@@ -223,22 +283,22 @@ internal partial class Module1
 			{
 				cTCPUDPHDR* ports = (cTCPUDPHDR*)payload;
 				*((sbyte*)socket + 40) = 1;
-				*(ushort*)((byte*)socket + 41) = afe(ports);
-				*(ushort*)((byte*)socket + 43) = aff(ports);
+				*(ushort*)((byte*)socket + 41) = TCPUDPHdr_GetSourcePort(ports);
+				*(ushort*)((byte*)socket + 43) = TCPUDPHdr_GetDestinationPort(ports);
 				*((sbyte*)socket + 45) = 0;
 				*(short*)((byte*)socket + 46) = 0;
 			}
 			else
 			{
-				// Payloads too short to hold ports go to adh, as do other protocols below.
-				adh(socket);
+				// Payloads too short to hold ports go to IPxSocket_ClearOptions, as do other protocols below.
+				IPxSocket_ClearOptions(socket);
 			}
 		}
 		else if (nextHeader == eIPv6_NextHeader.NH_ICMPV6)
 		{
-			// This length test uses the full header length from acd, not payloadLen. So it is not
+			// This length test uses the full header length from IP6Hdr_GetPayloadLength, not payloadLen. So it is not
 			// reduced by a skipped fragment header.
-			if (acd(header) >= 8u)
+			if (IP6Hdr_GetPayloadLength(header) >= 8u)
 			{
 				cICMPHDR* icmp = (cICMPHDR*)payload;
 				*((sbyte*)socket + 40) = 1;
@@ -253,18 +313,62 @@ internal partial class Module1
 				}
 				else
 				{
-					echoId = afd(icmp);
+					echoId = ICMPHdr_GetIdentifier(icmp);
 				}
 				*(short*)((byte*)socket + 46) = (short)echoId;
 			}
 			else
 			{
-				adh(socket);
+				IPxSocket_ClearOptions(socket);
 			}
 		}
 		else
 		{
-			adh(socket);
+			IPxSocket_ClearOptions(socket);
+		}
+	}
+
+	/// <summary>
+	/// The IPv4 twin of FillSocketFromIp6Header, with the same socket offsets. The addresses are
+	/// stored in host order. Ports or ICMP type/id are read only from a first fragment.
+	/// </summary>
+	internal static unsafe void FillSocketFromIp4Header(cIP4HDR* header, cIPxSOCKET* socket)
+	{
+		uint source = be32toh(*(uint*)((byte*)header + 12));
+		uint destination = be32toh(*(uint*)((byte*)header + 16));
+		IPAddr_SetIPv4((cIP_Addr*)socket, &source);
+		IPAddr_SetIPv4((cIP_Addr*)((byte*)socket + 17), &destination);
+		byte* payload = IP4Hdr_GetPayload(header);
+		uint payloadLen = IP4Hdr_GetPayloadLength(header);
+		eIPv4_Protocol protocol = IP4Hdr_GetProtocol(header);
+		*((sbyte*)socket + 35) = (sbyte)(IP4Hdr_IsFragment(header) ? 1 : 0);
+		*((sbyte*)socket + 34) = (sbyte)protocol;
+		*(int*)((byte*)socket + 36) = IP4Hdr_IsFragment(header) ? IP4Hdr_GetIdentification(header) : 0;
+		if (!IP4Hdr_IsFirstFragment(header))
+		{
+			IPxSocket_ClearOptions(socket);
+		}
+		else if ((protocol == eIPv4_Protocol.PROTO_TCP || protocol == eIPv4_Protocol.PROTO_UDP) && payloadLen >= 4u)
+		{
+			cTCPUDPHDR* ports = (cTCPUDPHDR*)payload;
+			*((sbyte*)socket + 40) = 1;
+			*(ushort*)((byte*)socket + 41) = TCPUDPHdr_GetSourcePort(ports);
+			*(ushort*)((byte*)socket + 43) = TCPUDPHdr_GetDestinationPort(ports);
+			*((sbyte*)socket + 45) = 0;
+			*(short*)((byte*)socket + 46) = 0;
+		}
+		else if (protocol == eIPv4_Protocol.PROTO_ICMP && payloadLen >= 8u)
+		{
+			cICMPHDR* icmp = (cICMPHDR*)payload;
+			eICMP4_TYPE type = ICMPHdr_GetType(icmp);
+			*((sbyte*)socket + 40) = 1;
+			*(int*)((byte*)socket + 41) = 0;
+			*((sbyte*)socket + 45) = (sbyte)type;
+			*(short*)((byte*)socket + 46) = (short)(type == eICMP4_TYPE.ECHO_REQUEST || type == eICMP4_TYPE.ECHO_REPLY ? ICMPHdr_GetIdentifier(icmp) : 0);
+		}
+		else
+		{
+			IPxSocket_ClearOptions(socket);
 		}
 	}
 
@@ -278,7 +382,7 @@ internal partial class Module1
 	/// text rendering are set before the first form is created.
 	/// </summary>
 	[STAThread]
-	internal static int main(string[] args)
+	internal static int Main(string[] args)
 	{
 		int result;
 		checked
@@ -485,7 +589,7 @@ internal partial class Module1
 
 	internal static unsafe uint GetMaskPrefixLength(cIP_Mask* mask)
 	{
-		return aew(mask, 255u);
+		return IPMask_GetBits(mask, 255u);
 	}
 
 	internal static unsafe byte* GetMacBytes(cMAC_Addr* address)
@@ -550,13 +654,23 @@ internal partial class Module1
 
 	internal static unsafe COutStream* WriteIpAddress(COutStream* stream, cIP_Addr* address)
 	{
-		bool flag = !acz(address);
-		return afu(stream, address, 0, flag);
+		bool flag = !IPAddr_IsIPv4(address);
+		return WriteIpAddress(stream, address, 0, flag);
+	}
+
+	/// <summary>
+	/// The address text, at most 39 characters for IPv6 in full groups, written in the field width.
+	/// </summary>
+	internal static unsafe COutStream* WriteIpAddress(COutStream* stream, cIP_Addr* address, int iFieldWidth, [MarshalAs(UnmanagedType.U1)] bool zeroPadding)
+	{
+		sbyte* buffer = stackalloc sbyte[40];
+		IPAddr_ToString(address, buffer, 40u, zeroPadding);
+		return WriteString(stream, buffer, iFieldWidth);
 	}
 
 	internal static unsafe COutStream* InitStream(COutStream* stream)
 	{
-		*(int*)stream = 0;
+		*(sbyte**)((byte*)stream + 72) = null;
 		*(int*)((byte*)stream + 4) = 0;
 		*(int*)((byte*)stream + 8) = 0;
 		*((sbyte*)stream + 12) = 0;
@@ -565,7 +679,7 @@ internal partial class Module1
 
 	internal static unsafe COutStream* InitStream(COutStream* stream, sbyte* pBuffer, uint BufLen)
 	{
-		*(int*)stream = (int)pBuffer;
+		*(sbyte**)((byte*)stream + 72) = pBuffer;
 		*(int*)((byte*)stream + 4) = (int)BufLen;
 		*(int*)((byte*)stream + 8) = 0;
 		*((sbyte*)stream + 12) = 0;
@@ -574,7 +688,7 @@ internal partial class Module1
 
 	internal static unsafe void AttachBuffer(COutStream* stream, sbyte* pBuffer, uint BufLen)
 	{
-		*(int*)stream = (int)pBuffer;
+		*(sbyte**)((byte*)stream + 72) = pBuffer;
 		*(int*)((byte*)stream + 4) = (int)BufLen;
 		*(int*)((byte*)stream + 8) = 0;
 		*((sbyte*)stream + 12) = 0;
@@ -704,8 +818,21 @@ internal partial class Module1
 			num2 = num;
 			*((sbyte*)stream + 12) = 1;
 		}
-		memcpy((void*)(*(int*)stream + *(int*)((byte*)stream + 8)), (void*)Buffer, num2);
+		memcpy((void*)(*(sbyte**)((byte*)stream + 72) + *(int*)((byte*)stream + 8)), (void*)Buffer, num2);
 		*(int*)((byte*)stream + 8) += (int)num2;
+	}
+
+	internal static unsafe void WriteBufferChar(COutStream* stream, sbyte C)
+	{
+		WriteBuffer(stream, &C, 1u);
+	}
+
+	internal static unsafe void WriteBufferRaw(COutStream* stream, sbyte* Buffer, uint Length)
+	{
+		for (uint num = 0u; num < Length; num++)
+		{
+			WriteBufferChar(stream, Buffer[num]);
+		}
 	}
 
 	internal static unsafe COutStream* WriteRepeated(COutStream* stream, sbyte C, uint Numb)
@@ -713,7 +840,7 @@ internal partial class Module1
 		uint num = Numb;
 		while (num > 0u)
 		{
-			ait(stream, C);
+			WriteBufferChar(stream, C);
 			num -= 1u;
 		}
 		return stream;
@@ -753,7 +880,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Same alignment rules as WriteField, but the text goes through aiu instead of WriteBuffer.
+	/// Same alignment rules as WriteField, but the text goes through WriteBufferRaw instead of WriteBuffer.
 	/// </summary>
 	internal static unsafe void WriteFieldRaw(COutStream* stream, sbyte* String)
 	{
@@ -761,24 +888,24 @@ internal partial class Module1
 		uint num2 = AbsInt(*(int*)((byte*)stream + 16));
 		if (num2 == 0u)
 		{
-			aiu(stream, String, num);
+			WriteBufferRaw(stream, String, num);
 		}
 		else if (num2 < num)
 		{
-			aiu(stream, String, num2);
+			WriteBufferRaw(stream, String, num2);
 		}
 		else
 		{
 			uint length = num2 - num;
 			if (*(int*)((byte*)stream + 16) < 0)
 			{
-				aiu(stream, String, num);
+				WriteBufferRaw(stream, String, num);
 				WriteRepeated(stream, 32, length);
 			}
 			else
 			{
 				WriteRepeated(stream, 32, length);
-				aiu(stream, String, num);
+				WriteBufferRaw(stream, String, num);
 			}
 		}
 	}
@@ -796,21 +923,41 @@ internal partial class Module1
 	}
 
 	/// <summary>
+	/// The 64-bit numbers are formatted into a local buffer, since the stream's own number area
+	/// is sized for 32 bits.
+	/// </summary>
+	internal static unsafe void WriteInt64Field(COutStream* stream, long iNumb)
+	{
+		sbyte* buffer = stackalloc sbyte[66];
+		uint bufpos = 66u;
+		FormatInt64ToBuffer(stream, iNumb, buffer, &bufpos);
+		WriteField(stream, buffer + bufpos);
+	}
+
+	internal static unsafe void WriteUInt64Field(COutStream* stream, ulong uiNumb)
+	{
+		sbyte* buffer = stackalloc sbyte[66];
+		uint bufpos = 66u;
+		FormatUInt64ToBuffer(stream, uiNumb, buffer, &bufpos);
+		WriteField(stream, buffer + bufpos);
+	}
+
+	/// <summary>
 	/// Cuts the written text at the first character found in str. SetCurrentPosition only shortens,
 	/// so this is a no-op when no such character precedes the position.
 	/// </summary>
 	internal static unsafe void TruncateAtChars(COutStream* stream, sbyte* str)
 	{
-		if (str != null && *(int*)stream != 0 && *(uint*)((byte*)stream + 4) > 0u)
+		if (str != null && *(sbyte**)((byte*)stream + 72) != null && *(uint*)((byte*)stream + 4) > 0u)
 		{
-			uint newCurPos = strcspn((sbyte*)(*(int*)stream), str);
+			uint newCurPos = strcspn(*(sbyte**)((byte*)stream + 72), str);
 			SetCurrentPosition(stream, newCurPos);
 		}
 	}
 
 	internal static unsafe COutStream* WriteChar(COutStream* stream, sbyte C)
 	{
-		ait(stream, C);
+		WriteBufferChar(stream, C);
 		return stream;
 	}
 
@@ -916,7 +1063,16 @@ internal partial class Module1
 
 	internal static unsafe COutStream* WriteInt64(COutStream* stream, long iNumb, int iFieldWidth)
 	{
-		return ajm(stream, iNumb, iFieldWidth, 1u);
+		return WriteInt64(stream, iNumb, iFieldWidth, 1u);
+	}
+
+	internal static unsafe COutStream* WriteInt64(COutStream* stream, long iNumb, int iFieldWidth, uint uiNumbWidth)
+	{
+		*(int*)((byte*)stream + 24) = 10;
+		*(int*)((byte*)stream + 16) = iFieldWidth;
+		*(int*)((byte*)stream + 20) = (int)uiNumbWidth;
+		WriteInt64Field(stream, iNumb);
+		return stream;
 	}
 
 	internal static unsafe COutStream* WriteUInt64(COutStream* stream, ulong uiNumb)
@@ -926,7 +1082,16 @@ internal partial class Module1
 
 	internal static unsafe COutStream* WriteUInt64(COutStream* stream, ulong uiNumb, int iFieldWidth)
 	{
-		return ajn(stream, uiNumb, iFieldWidth, 1u);
+		return WriteUInt64(stream, uiNumb, iFieldWidth, 1u);
+	}
+
+	internal static unsafe COutStream* WriteUInt64(COutStream* stream, ulong uiNumb, int iFieldWidth, uint uiNumbWidth)
+	{
+		*(int*)((byte*)stream + 24) = 10;
+		*(int*)((byte*)stream + 16) = iFieldWidth;
+		*(int*)((byte*)stream + 20) = (int)uiNumbWidth;
+		WriteUInt64Field(stream, uiNumb);
+		return stream;
 	}
 
 	internal static unsafe COutStream* WriteHex64(COutStream* stream, ulong uiNumb)
@@ -936,7 +1101,16 @@ internal partial class Module1
 
 	internal static unsafe COutStream* WriteHex64(COutStream* stream, ulong uiNumb, int iFieldWidth)
 	{
-		return ajo(stream, uiNumb, iFieldWidth, 1u);
+		return WriteHex64(stream, uiNumb, iFieldWidth, 1u);
+	}
+
+	internal static unsafe COutStream* WriteHex64(COutStream* stream, ulong uiNumb, int iFieldWidth, uint uiNumbWidth)
+	{
+		*(int*)((byte*)stream + 24) = 16;
+		*(int*)((byte*)stream + 16) = iFieldWidth;
+		*(int*)((byte*)stream + 20) = (int)uiNumbWidth;
+		WriteUInt64Field(stream, uiNumb);
+		return stream;
 	}
 
 	/// <summary>
@@ -968,12 +1142,12 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The string is clamped to the space by aan. Any odd leftover goes to the right side. Example:
+	/// The string is clamped to the space by Math.Min. Any odd leftover goes to the right side. Example:
 	/// 3 characters in 8 gives 2 before and 3 after.
 	/// </summary>
 	internal static unsafe void DispStringCentered(COutStream* Stream, sbyte* String, uint ProvidedSpace, sbyte PaddingChar)
 	{
-		uint num = aan(strlen(String), ProvidedSpace);
+		uint num = Math.Min(strlen(String), ProvidedSpace);
 		uint num2 = (ProvidedSpace - num) / 2u;
 		uint length = ProvidedSpace - num - num2;
 		WriteRepeated(Stream, PaddingChar, num2);

@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1 {
   internal static unsafe void DispCauseAndDiag(COutStream* Stream, byte cause, byte diag) {
-    Module1.DispBufWithRightCompletion(Stream, (uint)cause, 2, 2u);
-    Module1.DispZeroBuf(Stream, 44);
-    Module1.DispBufWithRightCompletion(Stream, (uint)diag, 2, 2u);
+    Module1.WriteHex(Stream, (uint)cause, 2, 2u);
+    Module1.WriteChar(Stream, 44);
+    Module1.WriteHex(Stream, (uint)diag, 2, 2u);
   }
 
   /// <summary>
@@ -22,7 +22,7 @@ internal partial class Module1 {
       num = 32;
     }
     sbyte singleBuf = (sbyte)num;
-    Module1.DispSingleBuf(Stream, singleBuf, maskLen);
+    Module1.WriteRepeated(Stream, singleBuf, maskLen);
   }
 
   /// <summary>
@@ -31,7 +31,7 @@ internal partial class Module1 {
   /// </summary>
   internal static unsafe void DispVector(COutStream* Stream, byte* value) {
     if (value != null && *value != 0) {
-      Module1.DispBufNoAligned(Stream, value + 1, (uint)(*value));
+      Module1.WriteBytes(Stream, value + 1, (uint)(*value));
     }
   }
 
@@ -45,7 +45,7 @@ internal partial class Module1 {
     else {
       num = 43;
     }
-    Module1.DispNumWithRightCompletion(Module1.DispZeroBuf(Module1.DispNumWithRightCompletion(Module1.DispZeroBuf(Stream, num), (uint)TzOffset->hour, 2, 2u), 58), (uint)TzOffset->minute, 2, 2u);
+    Module1.WriteUInt(Module1.WriteChar(Module1.WriteUInt(Module1.WriteChar(Stream, num), (uint)TzOffset->hour, 2, 2u), 58), (uint)TzOffset->minute, 2, 2u);
   }
 
   internal static unsafe sbyte* strchr(sbyte* _Str, int _Ch) {
@@ -753,6 +753,19 @@ internal partial class Module1 {
     return true;
   }
   
+  /// <summary>
+  /// One or two hex digits, such as "7F"; anything else returns false.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  internal static unsafe bool hex_to_byte(sbyte* str, byte* value) {
+    int hexdigit;
+    if (str == null || value == null || strlen(str) < 1u || strlen(str) > 2u || !Module1.hex_to_digit(str, &hexdigit)) {
+      return false;
+    }
+    *value = (byte)hexdigit;
+    return true;
+  }
+
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool hexbuffer_to_digit(sbyte* buffer, uint size, uint* hexdigit) {
     // Eight hex digits are the most a uint can hold. Only the first size bytes are read, and no

@@ -33,6 +33,24 @@ unsafe partial class Module1 {
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool dword_to_dotstr(uint value, sbyte* str, int len, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool dot) {
+        bool dword_to_dotstrRet = false;
+
+        // As int_to_dotstr, unsigned: decimal text, or dotted decimal (high byte first) when dot.
+        if ((str != null) && (len > 0)) {
+            COutStream stream;
+            InitStream(&stream, str, (uint)len);
+            if (dot)
+                DispIpAddress(&stream, value, 0);
+            else
+                WriteUInt(&stream, value);
+            WriteChar(&stream, 0);
+            dword_to_dotstrRet = !OutStream_GetFlag(&stream);
+        }
+        return dword_to_dotstrRet;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool int_to_dotstr(int value, sbyte* str, int len, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool dot) {
         bool int_to_dotstrRet;
 
@@ -302,6 +320,34 @@ unsafe partial class Module1 {
 
 
     // -------------------------------		
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool DotDecBuf_to_dword(sbyte* str, int len, uint* value) {
+        // The len characters must be four fields of one to three digits, each 0 to 255, joined by
+        // three dots; the first field goes to the high byte. value is set only on success.
+        if ((str == null) || (value == null))
+            return false;
+        uint result = 0, field = 0;
+        int digits = 0, fields = 0;
+        for (int index = 0; index <= len; index += 1) {
+            if ((index < len) && IsDigit(str[index])) {
+                field = field * 10 + (uint)(str[index] - '0');
+                digits += 1;
+                if ((digits > 3) || (field > 255))
+                    return false;
+            } else if ((digits > 0) && ((index == len) || (str[index] == '.'))) {
+                result = (result << 8) | field;
+                fields += 1;
+                field = 0;
+                digits = 0;
+            } else
+                return false;
+        }
+        if (fields != 4)
+            return false;
+        value[0] = result;
+        return true;
+    }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool DotDec_to_dword(sbyte* str, uint* value) {
@@ -704,6 +750,52 @@ unsafe partial class Module1 {
         }
         // Running out of text before the closing quote is a failure, as is an empty string.
         return false;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool ChkCtiRoutingOutput(sbyte* tmp, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool boExtendedWildcards, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool boSubAddress) {
+        uint len = strlen(tmp);
+        // A lone '#' or '*', or else digits (sub-address characters for the sub-address), and
+        // with extended wildcards also macros: a '\'' starts one, and the scan goes on after the
+        // closing quote that CheckCtiMacro finds.
+        if (len == 0)
+            return false;
+        if ((len == 1) && ((tmp[0] == '#') || (tmp[0] == '*')))
+            return true;
+        for (uint I = 0; I < len; I += 1) {
+            sbyte c = tmp[I];
+            if (boExtendedWildcards && (c == '\'')) {
+                uint last = I;
+                if (!CheckCtiMacro(tmp + I, &last))
+                    return false;
+                I = last;
+            } else if (boSubAddress ? (!IsAlphaNumExt_NoSpace(c) || c == '#' || c == '?') : !IsDigit(c))
+                return false;
+        }
+        return true;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool Check_CTI_ROUTING_Cdo(sbyte* str, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool Ext) {
+        bool Check_CTI_ROUTING_CdoRet;
+        Check_CTI_ROUTING_CdoRet = ChkCtiRoutingOutput(str, Ext, false);
+        return Check_CTI_ROUTING_CdoRet;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool Uppercase_CTI_ROUTING_Cdo(sbyte* str, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool Ext) {
+        bool Uppercase_CTI_ROUTING_CdoRet;
+        Uppercase_CTI_ROUTING_CdoRet = Check_CTI_ROUTING_Cdo(str, Ext);
+        if (Uppercase_CTI_ROUTING_CdoRet)
+            strupr(str);
+        return Uppercase_CTI_ROUTING_CdoRet;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool Check_CTI_ROUTING_Sdo(sbyte* str, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool Ext) {
+        bool Check_CTI_ROUTING_SdoRet;
+        Check_CTI_ROUTING_SdoRet = ChkCtiRoutingOutput(str, Ext, true);
+        return Check_CTI_ROUTING_SdoRet;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]

@@ -130,6 +130,14 @@ internal partial class Module1
 
         return result;
     }
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool StrInsensitiveMatchWithFilter(byte* InputStr, uint sInLen, byte* FilterStr, uint sFiltLen)
+    {
+        // the filter is the pattern, with the wildcards of MyStrCmp, and case does not matter
+        bool result = MyStrCmp((sbyte*)FilterStr, (sbyte*)InputStr, (int)sFiltLen, (int)sInLen, false) == 0;
+
+        return result;
+    }
     internal static unsafe sbyte* strstr(sbyte* s1, uint l1, sbyte* s2, uint l2)
     {
         // s1 and s2 must be non-null

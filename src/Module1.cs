@@ -21,6 +21,106 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern ushort _byteswap_ushort(ushort p0);
 
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* memset(void* p0, int p1, uint p2);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* memcpy(void* p0, void* p1, uint p2);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* memmove(void* p0, void* p1, uint p2);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint strcspn(sbyte* p0, sbyte* p1);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int isxdigit(int p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int toupper(int p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int isalnum(int p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int atol(sbyte* p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int atoi(sbyte* p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int strncmp(sbyte* p0, sbyte* p1, uint p2);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* strcpy(sbyte* p0, sbyte* p1);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* strncpy(sbyte* p0, sbyte* p1, uint p2);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern _iobuf* fopen(sbyte* p0, sbyte* p1);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int fseek(_iobuf* p0, int p1, int p2);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int fclose(_iobuf* p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int fileno(_iobuf* p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int abs(int p0);
+
+    [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern tm* _localtime64(long* p0);
+
+    [DllImport("msvcrt.dll", EntryPoint = "_strnicmp", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern int strnicmp(sbyte* p0, sbyte* p1, uint p2);
+
+    [DllImport("msvcrt.dll", EntryPoint = "strchr", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* CrtStrChr(sbyte* p0, int p1);
+
+    [DllImport("msvcrt.dll", EntryPoint = "strstr", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern sbyte* CrtStrStr(sbyte* p0, sbyte* p1);
+
+    [DllImport("msvcrt.dll", EntryPoint = "malloc", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void* @new(uint p0);
+
+    [DllImport("msvcrt.dll", EntryPoint = "free", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
+    public unsafe static extern void delete(void* p0);
+
     /// <summary>
     /// A prefix length above maxBits is clamped to maxBits. It is stored in one byte, so the value
     /// can be at most 255.
@@ -297,6 +397,20 @@ internal partial class Module1
         return;
     }
 
+    /// <summary>
+    /// The pseudo-header of RFC 768 and 793: source and destination address, protocol and the
+    /// upper-layer length, summed in memory order like the buffer they are added to.
+    /// </summary>
+    internal unsafe static ushort IP4Hdr_PseudoHeaderChecksum(cIP4HDR* c, ushort initialAccumulatorValue)
+    {
+        ushort* protocolAndLength = stackalloc ushort[2];
+        protocolAndLength[0] = htobe16((ushort)IP4Hdr_GetProtocol(c));
+        protocolAndLength[1] = htobe16(IP4Hdr_GetPayloadLength(c));
+        ushort addresses = IPCHKSUM_FastCalculateOnBuffer32((byte*)c + 12, 8u, initialAccumulatorValue);
+        ushort result = IPCHKSUM_FastCalculateOnBuffer32(protocolAndLength, 4u, addresses);
+        return result;
+    }
+
     internal unsafe static byte* IP4Hdr_GetPayload(cIP4HDR* c)
     {
         byte* result = (byte*)c + IP4Hdr_GetHeaderLength(c);
@@ -469,6 +583,32 @@ internal partial class Module1
         return result;
     }
 
+    internal unsafe static void IP6Hdr_SetSourceAddress(cIP6HDR* c, cIPv6_Addr* address)
+    {
+        SetIpv6FromBytes((cIPv6_Addr*)((byte*)c + 8), address);
+        return;
+    }
+
+    internal unsafe static void IP6Hdr_SetDestinationAddress(cIP6HDR* c, cIPv6_Addr* address)
+    {
+        SetIpv6FromBytes((cIPv6_Addr*)((byte*)c + 24), address);
+        return;
+    }
+
+    /// <summary>
+    /// The pseudo-header of RFC 8200 section 8.1: both addresses, the upper-layer length and the
+    /// next header, summed in memory order like the buffer they are added to.
+    /// </summary>
+    internal unsafe static ushort IP6Hdr_PseudoHeaderChecksum(cIP6HDR* c, ushort initialAccumulatorValue)
+    {
+        ushort* nextHeaderAndLength = stackalloc ushort[2];
+        nextHeaderAndLength[0] = htobe16((ushort)IP6Hdr_GetNextHeader(c));
+        nextHeaderAndLength[1] = htobe16(IP6Hdr_GetPayloadLength(c));
+        ushort addresses = IPCHKSUM_FastCalculateOnBuffer32((byte*)c + 8, 32u, initialAccumulatorValue);
+        ushort result = IPCHKSUM_FastCalculateOnBuffer32(nextHeaderAndLength, 4u, addresses);
+        return result;
+    }
+
     internal unsafe static byte* IP6Hdr_GetPayload(cIP6HDR* c)
     {
         byte* result = (byte*)c + 40;
@@ -532,6 +672,23 @@ internal partial class Module1
     internal unsafe static void IPAddr_SetIPv4(cIP_Addr* c, uint* address)
     {
         IPv4Addr_Assign(IPAddr_InitIPv4(c), address);
+    }
+
+    internal unsafe static void IPAddr_SetIPv6(cIP_Addr* c, cIPv6_Addr* address)
+    {
+        SetIpv6FromBytes(IPAddr_InitIPv6(c), address);
+    }
+
+    internal unsafe static cIPv4_Addr* IPAddr_GetIPv4(cIP_Addr* c)
+    {
+        cIPv4_Addr* result = (cIPv4_Addr*)c;
+        return result;
+    }
+
+    internal unsafe static cIPv6_Addr* IPAddr_GetIPv6(cIP_Addr* c)
+    {
+        cIPv6_Addr* result = (cIPv6_Addr*)c;
+        return result;
     }
 
     [return:
@@ -704,12 +861,12 @@ internal partial class Module1
         {
             case 4:
             {
-                result = IPv4Addr_Compare(ade(c), ade(other));
+                result = IPv4Addr_Compare(IPAddr_GetIPv4(c), IPAddr_GetIPv4(other));
                 break;
             }
             case 6:
             {
-                result = afv(adf(c), adf(other));
+                result = CompareIpv6(IPAddr_GetIPv6(c), IPAddr_GetIPv6(other));
                 break;
             }
             default:
@@ -729,7 +886,7 @@ internal partial class Module1
         bool result;
         if (stringPtr != null)
         {
-            result = adp(c, (void*)stringPtr, strlen(stringPtr));
+            result = IPAddr_Parse(c, (void*)stringPtr, strlen(stringPtr));
         }
         else
         {
@@ -746,11 +903,80 @@ internal partial class Module1
         bool result;
         if (stringPtr != null)
         {
-            result = adp(c, (void*)stringPtr, strlen(stringPtr), mask);
+            result = IPAddr_Parse(c, (void*)stringPtr, strlen(stringPtr), mask);
         }
         else
         {
             result = false;
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Text with a ':' is an IPv6 address, any other an IPv4 one.
+    /// </summary>
+    [return:
+        MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IPAddr_Parse(cIP_Addr* c, void* stringPtr, uint stringLen)
+    {
+        bool isIPv6 = false;
+        for (uint i = 0u; i < stringLen; i++)
+        {
+            if (*((sbyte*)stringPtr + i) == 58)
+            {
+                isIPv6 = true;
+            }
+        }
+
+        bool result;
+        if (isIPv6)
+        {
+            result = ParseIpv6(IPAddr_InitIPv6(c), stringPtr, stringLen);
+        }
+        else
+        {
+            result = IPv4Addr_Parse(IPAddr_InitIPv4(c), stringPtr, stringLen);
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// The address may be followed by "/N", a prefix length of one to three digits, clamped to the
+    /// family width. Without it the mask is set to all bits.
+    /// </summary>
+    [return:
+        MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IPAddr_Parse(cIP_Addr* c, void* stringPtr, uint stringLen, cIP_Mask* mask)
+    {
+        sbyte* str = (sbyte*)stringPtr;
+        uint addressLen = 0u;
+        while (addressLen < stringLen && str[addressLen] != 47)
+        {
+            addressLen++;
+        }
+
+        bool result = IPAddr_Parse(c, stringPtr, addressLen);
+        if (result && addressLen == stringLen)
+        {
+            IPMask_SetAll(mask);
+        }
+        else if (result)
+        {
+            uint digits = stringLen - addressLen - 1u;
+            uint bits = 0u;
+            result = digits >= 1u && digits <= 3u;
+            for (uint i = addressLen + 1u; result && i < stringLen; i++)
+            {
+                result = IsDigit(str[i]);
+                bits = bits * 10u + (uint)(str[i] - 48);
+            }
+
+            if (result)
+            {
+                IPMask_SetBits(mask, bits, IPAddr_IsIPv4(c) ? 32u : 128u);
+            }
         }
 
         return result;
@@ -768,13 +994,13 @@ internal partial class Module1
         int hasLength;
         if (IPAddr_IsIPv4(c))
         {
-            result = afi(ade(c), stringPtr, stringMaxLen, zeroPadding);
+            result = IPv4Addr_ToString(IPAddr_GetIPv4(c), stringPtr, stringMaxLen, zeroPadding);
         }
         else
         {
             if (IPAddr_IsIPv6(c))
             {
-                result = agd(adf(c), stringPtr, stringMaxLen, zeroPadding);
+                result = IPv6Addr_ToString(IPAddr_GetIPv6(c), stringPtr, stringMaxLen, zeroPadding);
             }
             else
             {
@@ -805,6 +1031,47 @@ internal partial class Module1
             }
         }
 
+        return result;
+    }
+
+    /// <summary>
+    /// Dotted decimal, each field in three digits with zeroPadding. False, with the text cut,
+    /// when the text and its terminator do not fit in stringMaxLen.
+    /// </summary>
+    [return:
+        MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IPv4Addr_ToString(cIPv4_Addr* c, sbyte* stringPtr, uint stringMaxLen, [MarshalAs(UnmanagedType.U1)] bool zeroPadding)
+    {
+        COutStream stream;
+        InitStream(&stream, stringPtr, stringPtr != null ? stringMaxLen : 0u);
+        DispIpAddress(&stream, IPv4Addr_Get(c), zeroPadding ? 1 : 0);
+        WriteChar(&stream, 0);
+        bool result = !OutStream_GetFlag(&stream);
+        return result;
+    }
+
+    /// <summary>
+    /// Eight hex groups separated by ':', each in four digits with zeroPadding. False, with the
+    /// text cut, when the text and its terminator do not fit in stringMaxLen.
+    /// </summary>
+    [return:
+        MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IPv6Addr_ToString(cIPv6_Addr* c, sbyte* stringPtr, uint stringMaxLen, [MarshalAs(UnmanagedType.U1)] bool zeroPadding)
+    {
+        COutStream stream;
+        InitStream(&stream, stringPtr, stringPtr != null ? stringMaxLen : 0u);
+        for (uint i = 0u; i < 8u; i++)
+        {
+            if (i != 0u)
+            {
+                WriteChar(&stream, 58);
+            }
+
+            WriteHex(&stream, GetIpv6Word(c, i), 0, zeroPadding ? 4u : 1u);
+        }
+
+        WriteChar(&stream, 0);
+        bool result = !OutStream_GetFlag(&stream);
         return result;
     }
 
@@ -1054,7 +1321,7 @@ internal partial class Module1
         else if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
         {
             int flag;
-            if (IP6Hdr_GetNextHeader((cIP6HDR*)c) == eIPv6_NextHeader.cIPv6_NH_FRAGMENT)
+            if (IP6Hdr_GetNextHeader((cIP6HDR*)c) == eIPv6_NextHeader.NH_FRAGMENT)
             {
                 flag = 1;
             }
@@ -1116,13 +1383,13 @@ internal partial class Module1
         ushort result;
         if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
-            result = afm((cIP4HDR*)c, initialAccumulatorValue);
+            result = IP4Hdr_PseudoHeaderChecksum((cIP4HDR*)c, initialAccumulatorValue);
         }
         else
         {
             if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
             {
-                result = age((cIP6HDR*)c, initialAccumulatorValue);
+                result = IP6Hdr_PseudoHeaderChecksum((cIP6HDR*)c, initialAccumulatorValue);
             }
             else
             {
@@ -1137,11 +1404,11 @@ internal partial class Module1
     {
         if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
-            IP4Hdr_SetSourceAddress((cIP4HDR*)c, ade(address));
+            IP4Hdr_SetSourceAddress((cIP4HDR*)c, IPAddr_GetIPv4(address));
         }
         else if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
         {
-            acl((cIP6HDR*)c, adf(address));
+            IP6Hdr_SetSourceAddress((cIP6HDR*)c, IPAddr_GetIPv6(address));
         }
 
         return;
@@ -1151,11 +1418,11 @@ internal partial class Module1
     {
         if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
-            IP4Hdr_SetDestinationAddress((cIP4HDR*)c, ade(address));
+            IP4Hdr_SetDestinationAddress((cIP4HDR*)c, IPAddr_GetIPv4(address));
         }
         else if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
         {
-            acn((cIP6HDR*)c, adf(address));
+            IP6Hdr_SetDestinationAddress((cIP6HDR*)c, IPAddr_GetIPv6(address));
         }
 
         return;
@@ -1252,11 +1519,11 @@ internal partial class Module1
     {
         if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
-            afn((cIP4HDR*)c, socket);
+            FillSocketFromIp4Header((cIP4HDR*)c, socket);
         }
         else if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
         {
-            agf((cIP6HDR*)c, socket);
+            FillSocketFromIp6Header((cIP6HDR*)c, socket);
         }
         else
         {
@@ -1289,7 +1556,7 @@ internal partial class Module1
         ushort accumulatorValue = unchecked((ushort)accumulator);
         // The result is the final ones' complement, in the same byte order as the buffer words,
         // ready to store into the checksum field at offset 2.
-        ushort checksum = unchecked((ushort)~(uint)IPCHKSUM_FastCalculateOnBuffer64a(c, IPxHdr_GetPayloadLength(IPHdr), accumulatorValue));
+        ushort checksum = unchecked((ushort)~(uint)IPCHKSUM_FastCalculateOnBuffer32(c, IPxHdr_GetPayloadLength(IPHdr), accumulatorValue));
         return checksum;
     }
 
@@ -1313,7 +1580,7 @@ internal partial class Module1
 
         bool result;
         ushort accumulatorValue = accumulator;
-        if (IPCHKSUM_FastCalculateOnBuffer64a(c, IPxHdr_GetPayloadLength(IPHdr), accumulatorValue) == 65535)
+        if (IPCHKSUM_FastCalculateOnBuffer32(c, IPxHdr_GetPayloadLength(IPHdr), accumulatorValue) == 65535)
         {
             result = true;
         }
@@ -1332,7 +1599,7 @@ internal partial class Module1
     internal unsafe static ushort UDPHdr_CalculateChecksum(cUDPHDR* c, cIPxHDR* IPHdr)
     {
         ushort accumulatorValue = unchecked((ushort)~*((ushort*)((byte*)c + 6)));
-        ushort sum = IPCHKSUM_FastCalculateOnBuffer64a(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, accumulatorValue));
+        ushort sum = IPCHKSUM_FastCalculateOnBuffer32(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, accumulatorValue));
         int checksum;
         // A computed sum of 0xFFFF would give a checksum of 0, and 0 in the UDP field means "no
         // checksum". So 0xFFFF (the other ones' complement zero) is stored in its place.
@@ -1360,7 +1627,7 @@ internal partial class Module1
         bool result;
         if (*((ushort*)((byte*)c + 6)) != 0)
         {
-            if (IPCHKSUM_FastCalculateOnBuffer64a(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, 0)) == 65535)
+            if (IPCHKSUM_FastCalculateOnBuffer32(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, 0)) == 65535)
             {
                 result = true;
             }
@@ -1384,7 +1651,7 @@ internal partial class Module1
     internal unsafe static ushort TCPHdr_CalculateChecksum(cTCPHDR* c, cIPxHDR* IPHdr)
     {
         ushort accumulatorValue = unchecked((ushort)~*((ushort*)((byte*)c + 16)));
-        ushort checksum = unchecked((ushort)~(uint)IPCHKSUM_FastCalculateOnBuffer64a(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, accumulatorValue)));
+        ushort checksum = unchecked((ushort)~(uint)IPCHKSUM_FastCalculateOnBuffer32(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, accumulatorValue)));
         return checksum;
     }
 
@@ -1396,7 +1663,7 @@ internal partial class Module1
     internal unsafe static bool TCPHdr_VerifyChecksum(cTCPHDR* c, cIPxHDR* IPHdr)
     {
         bool result;
-        if (IPCHKSUM_FastCalculateOnBuffer64a(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, 0)) == 65535)
+        if (IPCHKSUM_FastCalculateOnBuffer32(c, IPxHdr_GetPayloadLength(IPHdr), IPxHdr_PseudoHeaderChecksum(IPHdr, 0)) == 65535)
         {
             result = true;
         }
@@ -1521,11 +1788,25 @@ internal partial class Module1
         bool result;
         if (stringPtr != null)
         {
-            result = afh(c, (void*)stringPtr, strlen(stringPtr));
+            result = IPv4Addr_Parse(c, (void*)stringPtr, strlen(stringPtr));
         }
         else
         {
             result = false;
+        }
+
+        return result;
+    }
+
+    [return:
+        MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IPv4Addr_Parse(cIPv4_Addr* c, void* stringPtr, uint stringLen)
+    {
+        uint address;
+        bool result = DotDecBuf_to_dword((sbyte*)stringPtr, (int)stringLen, &address);
+        if (result)
+        {
+            IPv4Addr_Set(c, &address);
         }
 
         return result;
@@ -1539,7 +1820,7 @@ internal partial class Module1
     internal unsafe static ushort IP4Hdr_CalculateChecksum(cIP4HDR* c)
     {
         ushort accumulatorValue = unchecked((ushort)~*((ushort*)((byte*)c + 10)));
-        ushort result = be16toh(unchecked((ushort)~IPCHKSUM_FastCalculateOnBuffer64a(c, IP4Hdr_GetHeaderLength(c), accumulatorValue)));
+        ushort result = be16toh(unchecked((ushort)~IPCHKSUM_FastCalculateOnBuffer32(c, IP4Hdr_GetHeaderLength(c), accumulatorValue)));
         return result;
     }
 }

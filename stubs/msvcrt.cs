@@ -1,0 +1,56 @@
+// Stand-in: managed replacements for the Microsoft C runtime functions that glibc, which is
+// msvcrt.dll under Mono, does not have: strupr, memicmp and filelength.
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+    [DllImport("libc.so.6", CallingConvention = CallingConvention.Cdecl)]
+    private static extern long lseek(int fd, long offset, int whence);
+
+    /// <summary>
+    /// Upper-cases the ASCII letters of the string in place and returns it.
+    /// </summary>
+    internal unsafe static sbyte* strupr(sbyte* str)
+    {
+        for (sbyte* p = str; *p != 0; p++)
+        {
+            if (*p >= 'a' && *p <= 'z')
+            {
+                *p = (sbyte)(*p - 32);
+            }
+        }
+
+        return str;
+    }
+
+    /// <summary>
+    /// Compares n bytes with ASCII letters folded to lower case: negative, 0 or positive.
+    /// </summary>
+    internal unsafe static int memicmp(void* p0, void* p1, uint n)
+    {
+        byte* a = (byte*)p0;
+        byte* b = (byte*)p1;
+        for (uint i = 0; i < n; i++)
+        {
+            int ca = (a[i] >= 'A' && a[i] <= 'Z') ? a[i] + 32 : a[i];
+            int cb = (b[i] >= 'A' && b[i] <= 'Z') ? b[i] + 32 : b[i];
+            if (ca != cb)
+            {
+                return ca - cb;
+            }
+        }
+
+        return 0;
+    }
+
+    /// <summary>
+    /// The length of the open file: seeks to its end and back to where it was; -1 on error.
+    /// </summary>
+    internal static int filelength(int fd)
+    {
+        long position = lseek(fd, 0, 1);
+        long length = lseek(fd, 0, 2);
+        lseek(fd, position, 0);
+        return (int)length;
+    }
+}
