@@ -399,15 +399,11 @@ internal partial class Module1
 
     /// <summary>
     /// The pseudo-header of RFC 768 and 793: source and destination address, protocol and the
-    /// upper-layer length, summed in memory order like the buffer they are added to.
+    /// upper-layer length.
     /// </summary>
     internal unsafe static ushort IP4Hdr_PseudoHeaderChecksum(cIP4HDR* c, ushort initialAccumulatorValue)
     {
-        ushort* protocolAndLength = stackalloc ushort[2];
-        protocolAndLength[0] = htobe16((ushort)IP4Hdr_GetProtocol(c));
-        protocolAndLength[1] = htobe16(IP4Hdr_GetPayloadLength(c));
-        ushort addresses = IPCHKSUM_FastCalculateOnBuffer32((byte*)c + 12, 8u, initialAccumulatorValue);
-        ushort result = IPCHKSUM_FastCalculateOnBuffer32(protocolAndLength, 4u, addresses);
+        ushort result = IPCHKSUM_PseudoHeader((byte*)c + 12, 8u, (byte)IP4Hdr_GetProtocol(c), IP4Hdr_GetPayloadLength(c), initialAccumulatorValue);
         return result;
     }
 
@@ -597,15 +593,11 @@ internal partial class Module1
 
     /// <summary>
     /// The pseudo-header of RFC 8200 section 8.1: both addresses, the upper-layer length and the
-    /// next header, summed in memory order like the buffer they are added to.
+    /// next header.
     /// </summary>
     internal unsafe static ushort IP6Hdr_PseudoHeaderChecksum(cIP6HDR* c, ushort initialAccumulatorValue)
     {
-        ushort* nextHeaderAndLength = stackalloc ushort[2];
-        nextHeaderAndLength[0] = htobe16((ushort)IP6Hdr_GetNextHeader(c));
-        nextHeaderAndLength[1] = htobe16(IP6Hdr_GetPayloadLength(c));
-        ushort addresses = IPCHKSUM_FastCalculateOnBuffer32((byte*)c + 8, 32u, initialAccumulatorValue);
-        ushort result = IPCHKSUM_FastCalculateOnBuffer32(nextHeaderAndLength, 4u, addresses);
+        ushort result = IPCHKSUM_PseudoHeader((byte*)c + 8, 32u, (byte)IP6Hdr_GetNextHeader(c), IP6Hdr_GetPayloadLength(c), initialAccumulatorValue);
         return result;
     }
 
@@ -1709,6 +1701,21 @@ internal partial class Module1
             sum = (sum & 65535u) + (sum >> 16);
         }
         ushort result = unchecked((ushort)sum);
+        return result;
+    }
+
+    /// <summary>
+    /// Adds a pseudo-header to the accumulator: the address bytes as they stand in the header,
+    /// then the protocol and the upper-layer length as network-order words, all summed in memory
+    /// order like the buffer that they go with.
+    /// </summary>
+    internal unsafe static ushort IPCHKSUM_PseudoHeader(void* addresses, uint addressesLen, byte protocol, ushort length, ushort initialAccumulatorValue)
+    {
+        ushort* protocolAndLength = stackalloc ushort[2];
+        protocolAndLength[0] = htobe16(protocol);
+        protocolAndLength[1] = htobe16(length);
+        ushort sum = IPCHKSUM_FastCalculateOnBuffer32(addresses, addressesLen, initialAccumulatorValue);
+        ushort result = IPCHKSUM_FastCalculateOnBuffer32(protocolAndLength, 4u, sum);
         return result;
     }
 

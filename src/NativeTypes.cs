@@ -104,9 +104,9 @@ internal struct cMAC_Addr
 }
 
 /// <summary>
-/// 0 buffer pointer of a 32-bit build (unused), 4 capacity, 8 position, 12 overflow flag,
-/// 16 field width, 20 minimum digits, 24 number base, 28 number start index, 32..65 number
-/// buffer, 72 buffer pointer.
+/// 4 capacity, 8 position, 12 overflow flag, 16 field width, 20 minimum digits, 24 number base,
+/// 28 number start index, 32..65 number buffer, 72 buffer pointer (a whole 64-bit pointer; the
+/// 32-bit build kept it at 0).
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Size = 80)]
 [NativeCppClass]
