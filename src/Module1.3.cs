@@ -306,7 +306,7 @@ internal partial class Module1 {
     if (str != null) {
       result = true;
       for (; *str != 0; str++) {
-        if (!Module1.IsASCIIExt((int)(*str))) {
+        if (!Module1.IsASCIIExt((int)(byte)(*str))) {
           result = false;
           break;
         }
@@ -1025,7 +1025,7 @@ internal partial class Module1 {
     if (num4 < -128 || num4 > 127) {
       result = false;
     }
-    else if (num4 == 0 && num != 1u && *str != 48) {
+    else if (num4 == 0 && num == 1u && *str != 48) {
       result = false;
     }
     else {
