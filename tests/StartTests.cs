@@ -3,6 +3,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
+// Mono's Windows Forms must not be used from two threads at once: the form tests share one collection.
+[Collection("WinForms")]
 public class StartTests
 {
     // Job 1: Main runs the ListForm window; the test closes it as soon as it is idle.
