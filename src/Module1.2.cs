@@ -923,8 +923,8 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The 64-bit numbers are formatted into a local buffer, since the stream's own number area
-	/// is sized for 32 bits.
+	/// The 64-bit numbers go through FormatInt64ToBuffer / FormatUInt64ToBuffer into a local
+	/// buffer, since FormatInt and FormatUInt take 32-bit numbers.
 	/// </summary>
 	internal static unsafe void WriteInt64Field(COutStream* stream, long iNumb)
 	{
