@@ -881,7 +881,7 @@ internal partial class Module1 {
     bool flag = false;
     bool flag3 = false;
     int num3 = 1;
-    int num4 = 10;
+    double num4 = 10;
     int num5 = 0;
     for (uint num6 = 0u; num6 < num; num6 += 1u) {
       sbyte b = *(pFloat + num6);
@@ -954,7 +954,7 @@ internal partial class Module1 {
     bool flag = false;
     int num = 1;
     bool flag2 = false;
-    int num2 = 10;
+    double num2 = 10;
     for (uint num3 = 0u; num3 < strlen(pString); num3 += 1u) {
       sbyte b = *(pString + num3);
       if (!Module1.IsDigit((int)b)) {

@@ -133,10 +133,43 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool StrInsensitiveMatchWithFilter(byte* InputStr, uint sInLen, byte* FilterStr, uint sFiltLen)
     {
-        // the filter is the pattern, with the wildcards of MyStrCmp, and case does not matter
-        bool result = MyStrCmp((sbyte*)FilterStr, (sbyte*)InputStr, (int)sFiltLen, (int)sInLen, false) == 0;
+        // in the filter only, '*' matches any run of characters (none included) and '?' exactly one;
+        // every other character matches itself, case does not matter, and the whole input must match
+        uint i = 0;
+        uint j = 0;
+        uint starFilt = uint.MaxValue; // the filter position after the last '*', none yet
+        uint starIn = 0;               // the input position where that '*' run ends so far
+        while (i < sInLen)
+        {
+            if (j < sFiltLen && *(FilterStr + j) == (byte)'*')
+            {
+                starFilt = ++j;
+                starIn = i;
+            }
+            else if (j < sFiltLen && (*(FilterStr + j) == (byte)'?' || memicmp(FilterStr + j, InputStr + i, 1) == 0))
+            {
+                i++;
+                j++;
+            }
+            else if (starFilt != uint.MaxValue)
+            {
+                // no match here: let the last '*' take one more character and go on after it
+                j = starFilt;
+                i = ++starIn;
+            }
+            else
+            {
+                return false;
+            }
+        }
 
-        return result;
+        // only '*' may be left over in the filter
+        while (j < sFiltLen && *(FilterStr + j) == (byte)'*')
+        {
+            j++;
+        }
+
+        return j == sFiltLen;
     }
     internal static unsafe sbyte* strstr(sbyte* s1, uint l1, sbyte* s2, uint l2)
     {

@@ -1,11 +1,14 @@
 // Stand-in: managed replacements for the Microsoft C runtime functions that glibc, which is
-// msvcrt.dll under Mono, does not have: strupr, memicmp and filelength.
+// msvcrt.dll under Mono, does not have (strupr, memicmp, filelength) or has with a 64-bit long (atol).
 using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
     [DllImport("libc.so.6", CallingConvention = CallingConvention.Cdecl)]
     private static extern long lseek(int fd, long offset, int whence);
+
+    [DllImport("libc.so.6", CallingConvention = CallingConvention.Cdecl)]
+    private unsafe static extern long strtol(sbyte* str, sbyte** end, int radix);
 
     /// <summary>
     /// Upper-cases the ASCII letters of the string in place and returns it.
@@ -52,5 +55,14 @@ internal partial class Module1
         long length = lseek(fd, 0, 2);
         lseek(fd, position, 0);
         return (int)length;
+    }
+
+    /// <summary>
+    /// msvcrt's atol, whose long is 32-bit: the decimal number, LONG_MAX or LONG_MIN past that range.
+    /// </summary>
+    internal unsafe static int atol(sbyte* str)
+    {
+        long value = strtol(str, null, 10);
+        return value > int.MaxValue ? int.MaxValue : value < int.MinValue ? int.MinValue : (int)value;
     }
 }

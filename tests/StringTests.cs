@@ -216,6 +216,13 @@ public unsafe class StringTests
         Assert.Null(P<ushort>(str_to_word, "65536"));
         // The comment: a lone sign, which atol reads as 0, is refused.
         Assert.Null(P<sbyte>(str_to_sbyte, "-"));
+        // Past 32 bits atol clamps, not wraps; ten and more decimals keep their value.
+        Assert.Null(P<sbyte>(str_to_sbyte, "4294967296"));
+        Assert.Equal(1E-10, P<double>(AtoF, "0.0000000001"));
+        fixed (byte* d = Native.Z("1.234567890123"))
+        {
+            Assert.Equal(1.234567890123, AtoF((sbyte*)d, &dec), 12);
+        }
     }
 
     [Fact]
@@ -369,6 +376,17 @@ public unsafe class StringTests
         }
         Assert.Equal("a\"b", Copy((s, o, n) => RemoveStartAndEndDoubleQuotes(s, o, n), "\"a\"b\"", 16));
         Assert.Equal("AB/2", Qp("=41=42"));
+        // A plain filter: '*' any run, '?' one character, in the filter only; the whole input.
+        Assert.True(Match("abbc", "a*c") && Match("xxabcxx", "*abc*") && Match("#", "#") && Match("aBc", "A?c"));
+        Assert.False(Match("a?c", "abc") || Match("abbd", "a*c") || Match("abcd", "a?c"));
+    }
+
+    private static bool Match(string s, string filter)
+    {
+        fixed (byte* a = Native.Z(s), b = Native.Z(filter))
+        {
+            return StrInsensitiveMatchWithFilter((sbyte*)a, (sbyte*)b);
+        }
     }
 
     [Fact]
