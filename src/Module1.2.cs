@@ -296,9 +296,8 @@ internal partial class Module1
 		}
 		else if (nextHeader == eIPv6_NextHeader.NH_ICMPV6)
 		{
-			// This length test uses the full header length from IP6Hdr_GetPayloadLength, not payloadLen. So it is not
-			// reduced by a skipped fragment header.
-			if (IP6Hdr_GetPayloadLength(header) >= 8u)
+			// payloadLen is already reduced by a skipped fragment header.
+			if (payloadLen >= 8u)
 			{
 				cICMPHDR* icmp = (cICMPHDR*)payload;
 				*((sbyte*)socket + 40) = 1;

@@ -684,9 +684,8 @@ unsafe partial class Module1 {
             case 11:
                 if (c != 'G' && c != 'D')
                     return false;
-                // RDI is refused. The test reads the previous character as written, not
-                // upper-cased, so it depends on the letter case of the R.
-                if (c == 'D' && macroStr[index - 1] == 'R')
+                // RDI is refused in either letter case.
+                if (c == 'D' && toupper(macroStr[index - 1]) == 'R')
                     return false;
                 state = state + 1;
                 break;

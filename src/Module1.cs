@@ -461,12 +461,13 @@ internal partial class Module1
 
     /// <summary>
     /// Writing the int 96 (0x60) on a little-endian host sets version 6 and clears traffic class
-    /// and flow label. The next header byte is set to 59 and the hop limit to 0. The source address
-    /// (offset 8) and destination address (offset 24) are cleared.
+    /// and flow label. The payload length is cleared, the next header byte is set to 59 and the hop
+    /// limit to 0. The source address (offset 8) and destination address (offset 24) are cleared.
     /// </summary>
     internal unsafe static void IP6Hdr_Init(cIP6HDR* c)
     {
         *((int*)c) = 96;
+        *((short*)((byte*)c + 4)) = 0;
         *((sbyte*)((byte*)c + 6)) = 59;
         *((sbyte*)((byte*)c + 7)) = 0;
         IPv6Addr_Clear((cIPv6_Addr*)((byte*)c + 8));

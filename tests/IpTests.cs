@@ -438,6 +438,8 @@ public unsafe class IpTests
         Assert.EndsWith(" 17 1 16909060 1 1234 53 0 0", Socket(Ip6(44, frag + Udp)));
         frag = "11 00 05 c8 01 02 03 04 "; // offset 185
         Assert.EndsWith(" 17 1 16909060 0 0 0 255 0", Socket(Ip6(44, frag + Udp)));
+        // A first fragment whose ICMPv6 data after the fragment header is shorter than 8 bytes.
+        Assert.EndsWith(" 58 1 16909060 0 0 0 255 0", Socket(Ip6(44, "3a 00 00 01 01 02 03 04 81 00")));
         Assert.EndsWith(" 58 0 0 1 0 0 129 4660", Socket(Ip6(58, "81 00 00 00 12 34 00 01")));
         Assert.EndsWith(" 58 0 0 1 0 0 1 0", Socket(Ip6(58, "01 04 00 00 12 34 00 01")));
         Assert.EndsWith(" 17 0 0 0 0 0 255 0", Socket(Ip6(17, "04 d2")));

@@ -360,7 +360,7 @@ public unsafe class StringTests
         // A good macro's closing quote ends it; its index is added to last.
         Chk m = s => { uint last = 10; return CheckCtiMacro(s, &last) && last == 9 + strlen(s); };
         Yes(m, "'CGI'", "''123''", "''12.CD''", "'CGI.S1'", "'sdi.L12'", "'RGI'");
-        No(s => { uint last = 0; return CheckCtiMacro(s, &last); }, "'RDI'", "'CGI", "'CGX'", "''1234''", "'CGI.S123'", "CGI'", "");
+        No(s => { uint last = 0; return CheckCtiMacro(s, &last); }, "'RDI'", "'rdi'", "'CGI", "'CGX'", "''1234''", "'CGI.S123'", "CGI'", "");
     }
 
     // Job 12: a filter match, quote removal, trimming, a case-blind search and quoted-printable text.
