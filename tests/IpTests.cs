@@ -103,7 +103,7 @@ public unsafe class IpTests
     }
 
     [Fact]
-    public void Job04_ParseCompareAndPrintAddresses()
+    public void ParseCompareAndPrintAddresses()
     {
         cIP_Addr a, b, c;
         cIP_Mask m;
@@ -235,7 +235,7 @@ public unsafe class IpTests
     }
 
     [Fact]
-    public void Job05_BuildIpv4AndIpv6Headers()
+    public void BuildIpv4AndIpv6Headers()
     {
         byte* b = stackalloc byte[48];
         cIPxHDR* h = (cIPxHDR*)b;
@@ -332,7 +332,7 @@ public unsafe class IpTests
     }
 
     [Fact]
-    public void Job06_UdpOverIpv4AndTcpOverIpv6Checksums()
+    public void UdpOverIpv4AndTcpOverIpv6Checksums()
     {
         byte* b = stackalloc byte[64];
         cIPxHDR* h = (cIPxHDR*)b;
@@ -396,7 +396,7 @@ public unsafe class IpTests
     }
 
     [Fact]
-    public void Job07_SocketsOfIpv4AndIpv6Packets()
+    public void SocketsOfIpv4AndIpv6Packets()
     {
         byte* b = stackalloc byte[64];
         cIPxSOCKET s4, s6, again;

@@ -29,9 +29,9 @@ public unsafe class OutStreamTests
         return Module1.WriteChar(s, (sbyte)'|');
     }
 
-    // Job 8: a date as the list window writes it, fields, a number; a short buffer cuts and flags.
+    // A date as the list window writes it, fields, a number; a short buffer cuts and flags.
     [Fact]
-    public void Job08_WritesFieldsAndFlagsOverflow()
+    public void WritesFieldsAndFlagsOverflow()
     {
         COutStream s;
         sbyte* buf = stackalloc sbyte[32];

@@ -53,9 +53,9 @@ public unsafe class PackageTests
             .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
     }
 
-    // Job 2: a header line, a row a block, each block-length bytes on; a short file is refused.
+    // A header line, a row a block, each block-length bytes on; a short file is refused.
     [Fact]
-    public void Job02_ListsThePackageFile()
+    public void ListsThePackageFile()
     {
         string path = Path.GetTempFileName();
         using (var form = new pkglistw.ListForm())
@@ -100,9 +100,9 @@ public unsafe class PackageTests
         File.Delete(path);
     }
 
-    // Job 3: getters read what setters and raw bytes put at the offsets; a 0-length name buffer is kept.
+    // Getters read what setters and raw bytes put at the offsets; a 0-length name buffer is kept.
     [Fact]
-    public void Job03_HeadersReadBackTheirFields()
+    public void HeadersReadBackTheirFields()
     {
         CFileHeader_PackageFile f;
         byte* fp = (byte*)&f;

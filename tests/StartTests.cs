@@ -7,9 +7,9 @@ using Xunit;
 [Collection("WinForms")]
 public class StartTests
 {
-    // Job 1: Main runs the ListForm window; the test closes it as soon as it is idle.
+    // Main runs the ListForm window; the test closes it as soon as it is idle.
     [Fact]
-    public void Job01_MainRunsTheListForm()
+    public void MainRunsTheListForm()
     {
         string shown = null;
         EventHandler close = (s, e) =>

@@ -112,9 +112,9 @@ public unsafe class StringTests
         return f(&v);
     }
 
-    // Job 9: a user FQDN is name characters, '@', then an FQDN; ISDN fields are cut at 20 and upper-cased.
+    // A user FQDN is name characters, '@', then an FQDN; ISDN fields are cut at 20 and upper-cased.
     [Fact]
-    public void Job09_CharacterSetChecks()
+    public void CharacterSetChecks()
     {
         Yes(CheckUserFqdnCharSet, "bob@mail.example.com");
         Assert.Equal((true, "12345678901234567890"), Run(CheckIsdnAddress, "123456789012345678901234"));
@@ -174,9 +174,9 @@ public unsafe class StringTests
         No(CheckIsdnSubAddressCharSet, "x?");
     }
 
-    // Job 10: dotted text to a dword and back, a hex byte, and a prefix length to a mask and back.
+    // Dotted text to a dword and back, a hex byte, and a prefix length to a mask and back.
     [Fact]
-    public void Job10_NumberConversions()
+    public void NumberConversions()
     {
         uint? a = P<uint>(DotDec_to_dword, "192.168.1.254");
         Assert.Equal(0xC0A801FEu, a); // C0=192 A8=168 01 FE=254
@@ -289,9 +289,9 @@ public unsafe class StringTests
         }
     }
 
-    // Job 11: a pattern compare and a routing output with a macro, checked and upper-cased.
+    // A pattern compare and a routing output with a macro, checked and upper-cased.
     [Fact]
-    public void Job11_WildcardsAndRoutingStrings()
+    public void WildcardsAndRoutingStrings()
     {
         Assert.Equal(0, Cmp(MyStrCmp, "12*", "12345"));
         Assert.Equal(0, Cmp(MyStrCmp, "#", ""));
@@ -363,9 +363,9 @@ public unsafe class StringTests
         No(s => { uint last = 0; return CheckCtiMacro(s, &last); }, "'RDI'", "'rdi'", "'CGI", "'CGX'", "''1234''", "'CGI.S123'", "CGI'", "");
     }
 
-    // Job 12: a filter match, quote removal, trimming, a case-blind search and quoted-printable text.
+    // A filter match, quote removal, trimming, a case-blind search and quoted-printable text.
     [Fact]
-    public void Job12_StringUtilities()
+    public void StringUtilities()
     {
         fixed (byte* a = Native.Z("Report.TXT"), b = Native.Z("*.txt"), c = Native.Z("  x  "))
         {
@@ -432,9 +432,9 @@ public unsafe class StringTests
         }
     }
 
-    // Job 13: a value is cleared, set to the maximum, range-checked and compared; an out-of-range one fails.
+    // A value is cleared, set to the maximum, range-checked and compared; an out-of-range one fails.
     [Fact]
-    public void Job13_SignedFloatValues()
+    public void SignedFloatValues()
     {
         cCX32_SIGFLTVAL v = new cCX32_SIGFLTVAL { mantissa = 99999999, exponent = 7 }, w = new cCX32_SIGFLTVAL { mantissa = -1 };
         Assert.False(IsValidValue(&v));
