@@ -14,15 +14,14 @@ internal partial class Module1 {
   /// password length is never shown.
   /// </summary>
   internal static unsafe void DispMaskedPassword(COutStream* Stream, uint pwdLen, uint maskLen) {
-    int num;
+    sbyte maskChar;
     if (pwdLen > 0) {
-      num = 42;
+      maskChar = 42;
     }
     else {
-      num = 32;
+      maskChar = 32;
     }
-    sbyte singleBuf = (sbyte)num;
-    Module1.WriteRepeated(Stream, singleBuf, maskLen);
+    Module1.WriteRepeated(Stream, maskChar, maskLen);
   }
 
   /// <summary>
@@ -36,16 +35,16 @@ internal partial class Module1 {
   }
 
   internal static unsafe void DispTimeOffset(COutStream* Stream, sTZOFFSET* TzOffset) {
-    sbyte num;
+    sbyte signChar;
     // A sign byte of 0xFF means a negative offset. The output has the form "+hh:mm" or "-hh:mm",
     // with the hour and minute each padded to two digits.
     if (TzOffset->sign == 0xff) {
-      num = 45;
+      signChar = 45;
     }
     else {
-      num = 43;
+      signChar = 43;
     }
-    Module1.WriteUInt(Module1.WriteChar(Module1.WriteUInt(Module1.WriteChar(Stream, num), (uint)TzOffset->hour, 2, 2u), 58), (uint)TzOffset->minute, 2, 2u);
+    Module1.WriteUInt(Module1.WriteChar(Module1.WriteUInt(Module1.WriteChar(Stream, signChar), (uint)TzOffset->hour, 2, 2u), 58), (uint)TzOffset->minute, 2, 2u);
   }
 
   internal static unsafe sbyte* strchr(sbyte* _Str, int _Ch) {
@@ -324,11 +323,11 @@ internal partial class Module1 {
     if (buf != null) {
       // User names allow printable ASCII without space. Real names, checked below, also allow
       // space.
-      uint num2 = strlen(buf);
+      uint len = strlen(buf);
       result = true;
-      for (uint num = 0; num < num2; num++) {
-        int num3 = *(buf + num);
-        if (!Module1.IsAlphaNumExt_NoSpace(num3)) {
+      for (uint i = 0; i < len; i++) {
+        int c = *(buf + i);
+        if (!Module1.IsAlphaNumExt_NoSpace(c)) {
           result = false;
           break;
         }
@@ -344,11 +343,11 @@ internal partial class Module1 {
   internal static unsafe bool CheckUserRealNameCharSet(sbyte* buf) {
     bool result;
     if (buf != null) {
-      uint num2 = strlen(buf);
+      uint len = strlen(buf);
       result = true;
-      for (uint num = 0; num < num2; num++) {
-        int num3 = *(buf + num);
-        if (!Module1.IsAlphaNumExt(num3)) {
+      for (uint i = 0; i < len; i++) {
+        int c = *(buf + i);
+        if (!Module1.IsAlphaNumExt(c)) {
           result = false;
           break;
         }
@@ -365,9 +364,9 @@ internal partial class Module1 {
     bool result;
     if (buf != null) {
       result = true;
-      for (uint num = 0; num < len; num++) {
-        int num2 = *(buf + num);
-        if (!Module1.IsAlphaNumExt_NoSpace(num2)) {
+      for (uint i = 0; i < len; i++) {
+        int c = *(buf + i);
+        if (!Module1.IsAlphaNumExt_NoSpace(c)) {
           result = false;
           break;
         }
@@ -384,9 +383,9 @@ internal partial class Module1 {
     bool result;
     if (buf != null) {
       result = true;
-      for (uint num = 0; num < len; num++) {
-        int num2 = *(buf + num);
-        if (!Module1.IsAlphaNumExt(num2)) {
+      for (uint i = 0; i < len; i++) {
+        int c = *(buf + i);
+        if (!Module1.IsAlphaNumExt(c)) {
           result = false;
           break;
         }
@@ -405,9 +404,9 @@ internal partial class Module1 {
       result = true;
       // The prompt is length-prefixed: byte 0 holds the count and bytes 1 to count hold the
       // characters. A count of 0 passes.
-      for (int b = 1; b <= *Prompt; b++) {
-        int num = *(Prompt + b);
-        if (!Module1.IsAlphaNumExt_NoSpace(num)) {
+      for (int i = 1; i <= *Prompt; i++) {
+        int c = *(Prompt + i);
+        if (!Module1.IsAlphaNumExt_NoSpace(c)) {
           result = false;
           break;
         }
@@ -430,7 +429,7 @@ internal partial class Module1 {
     }
     bool result = num != 0;
     if (result) {
-      uint num2 = strlen(fqdnPtr);
+      uint len = strlen(fqdnPtr);
       int num3;
       // A leading '*' turns on wildcard mode, which needs at least three characters: the '*', a
       // '.', and one alphanumeric.
@@ -440,10 +439,10 @@ internal partial class Module1 {
       else {
         num3 = 0;
       }
-      bool flag = num3 != 0;
+      bool wildcard = num3 != 0;
       // A lone "*" or "*." fails here, before the loop runs. Without wildcard mode, an empty
       // string has length 0, the loop never runs and the result stays true.
-      if (flag && num2 < 3u) {
+      if (wildcard && len < 3u) {
         num = 0;
       }
       else {
@@ -451,8 +450,8 @@ internal partial class Module1 {
       }
       result = num != 0;
       if (result) {
-        for (uint num4 = 0; result && num4 < num2; num4++) {
-          sbyte c = *(fqdnPtr + num4);
+        for (uint i = 0; result && i < len; i++) {
+          sbyte c = *(fqdnPtr + i);
           if (!Module1.IsAlphaNum((int)c) && c != 45 && c != 46) {
             num = 0;
           }
@@ -463,10 +462,10 @@ internal partial class Module1 {
           // In wildcard mode the first three positions override the general rule: position 0 is
           // accepted as the '*', position 1 must be '.', position 2 must be alphanumeric. Later
           // positions use only the general letter, digit, '-' and '.' rule.
-          if (flag) {
-            switch (num4) {
+          if (wildcard) {
+            switch (i) {
               case 0u:
-                result = flag;
+                result = wildcard;
                 break;
               case 1u:
                 if (c != 46) {
@@ -516,23 +515,23 @@ internal partial class Module1 {
   internal static unsafe bool CheckUserFqdnCharSet(sbyte* userFqdn) {
     bool result;
     if (userFqdn != null) {
-      uint num = strlen(userFqdn);
+      uint len = strlen(userFqdn);
       result = true;
-      for (uint num2 = 0; num2 < num; num2++) {
-        int num3 = *(userFqdn + num2);
+      for (uint i = 0; i < len; i++) {
+        int c = *(userFqdn + i);
         // Everything before the first '@' must be printable ASCII without space, and everything
         // after it must pass CheckFqdnCharSet. A trailing '@' fails. A string with no '@' is
         // checked only against the printable rule.
-        if (num3 == 64) {
-          if (num2 + 1u >= num) {
+        if (c == 64) {
+          if (i + 1u >= len) {
             result = false;
           }
           else {
-            result = Module1.CheckFqdnCharSet(userFqdn + (num2 + 1u));
+            result = Module1.CheckFqdnCharSet(userFqdn + (i + 1u));
           }
           break;
         }
-        if (!Module1.IsAlphaNumExt_NoSpace(num3)) {
+        if (!Module1.IsAlphaNumExt_NoSpace(c)) {
           result = false;
           break;
         }
@@ -551,19 +550,17 @@ internal partial class Module1 {
       result = false;
     }
     else {
-      uint num3 = strlen(asn1Dn);
+      uint len = strlen(asn1Dn);
       result = true;
-      for (uint num = 0; result && num < num3; num++) {
-        sbyte c = *(asn1Dn + num);
+      for (uint i = 0; result && i < len; i++) {
+        sbyte c = *(asn1Dn + i);
         if (Module1.IsAlphaNum((int)c)) {
           continue;
         }
         // Shifting by 32 turns the case labels into offsets from space. Apart from letters and
         // digits, the allowed characters are space (0), '+' (11), ',' (12), '-' (13), '.' (14),
         // '/' (15), ':' (26), '=' (29) and '@' (32).
-        int num2 = c;
-        num2 -= 32;
-        switch (num2) {
+        switch (c - 32) {
           case 0:
           case 11:
           case 12:
@@ -601,15 +598,15 @@ internal partial class Module1 {
     bool result;
     if (listName != null) {
       result = true;
-      for (uint num = 0; num < strlen(listName); num++) {
-        sbyte c = *(listName + num);
+      for (uint i = 0; i < strlen(listName); i++) {
+        sbyte c = *(listName + i);
         if (!Module1.IsValidListNameChars((byte)c)) {
           result = false;
           break;
         }
         // List names must not start with a digit. Letters, digits, '_' and '-' are allowed
         // elsewhere.
-        if (num == 0u && Module1.IsDigit((int)c)) {
+        if (i == 0u && Module1.IsDigit(c)) {
           result = false;
           break;
         }
@@ -623,19 +620,19 @@ internal partial class Module1 {
   
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsOneBitsCons(uint value) {
-    bool flag = false;
+    bool zeroSeen = false;
     bool result = true;
     // Scans from bit 31 down to bit 0 and fails on any 1 bit that comes after a 0 bit. So the
     // value must be a run of leading ones followed only by zeros. For example, 0xFFFFFF00 passes
     // and 0xFF00FF00 fails.
-    for (int num = 31; num >= 0; num--) {
-      byte b = (byte)((value >> num) & 1u);
-      if (b == 1 && flag) {
+    for (int position = 31; position >= 0; position--) {
+      byte bit = (byte)((value >> position) & 1u);
+      if (bit == 1 && zeroSeen) {
         result = false;
         break;
       }
-      if (b == 0) {
-        flag = true;
+      if (bit == 0) {
+        zeroSeen = true;
       }
     }
     return result;
@@ -692,8 +689,8 @@ internal partial class Module1 {
   internal static bool CheckPacketSizeRange(ushort Ps) {
     bool result = false;
     // Accepts only powers of two from 16 to 2048: 16, 32, 64, 128, 256, 512, 1024 or 2048.
-    for (int num = 16; num <= 2048; num = num * 2) {
-      if (Ps == num) {
+    for (int size = 16; size <= 2048; size = size * 2) {
+      if (Ps == size) {
         result = true;
         break;
       }
@@ -705,14 +702,14 @@ internal partial class Module1 {
   internal static unsafe bool CheckSnmpVarOidStr(sbyte* inStr) {
     bool result = false;
     if (inStr != null) {
-      uint num2 = strlen(inStr);
+      uint len = strlen(inStr);
       // The string must be non-empty, must not start or end with '.', and may contain only digits
       // and dots. Empty segments such as "1..2" are not checked.
-      if (*inStr != 0 && *inStr != 46 && *(inStr + (num2 - 1u)) != 46) {
+      if (*inStr != 0 && *inStr != 46 && *(inStr + (len - 1u)) != 46) {
         result = true;
-        for (uint num = 0; num < num2; num++) {
-          int num3 = *(inStr + num);
-          if (!Module1.IsDigit(num3) && num3 != 46) {
+        for (uint i = 0; i < len; i++) {
+          int c = *(inStr + i);
+          if (!Module1.IsDigit(c) && c != 46) {
             result = false;
             break;
           }
@@ -727,29 +724,29 @@ internal partial class Module1 {
     if (str == null || hexdigit == null) {
       return false;
     }
-    uint num3 = strlen(str);
-    for (uint num = 0; num < num3; num++) {
-      if (isxdigit(*(str + num)) == 0) {
+    uint len = strlen(str);
+    for (uint i = 0; i < len; i++) {
+      if (isxdigit(*(str + i)) == 0) {
         return false;
       }
     }
-    int num2 = 0;
-    for (uint num = 0; num < num3; num++) {
-      num2 *= 16;
-      int num4 = toupper(*(str + num));
-      int num5;
-      if (Module1.IsDigit(num4)) {
-        num5 = 48;
+    int value = 0;
+    for (uint i = 0; i < len; i++) {
+      value *= 16;
+      int c = toupper(*(str + i));
+      int offset;
+      if (Module1.IsDigit(c)) {
+        offset = 48;
       }
       else {
         // After toupper, 'A' (65) minus 55 gives 10, so 'A' through 'F' map to 10 through 15. For
         // example, "1F" becomes 1*16+15 = 31.
-        num5 = 55;
+        offset = 55;
       }
-      byte b = (byte)(num4 - num5);
-      num2 += b;
+      byte digit = (byte)(c - offset);
+      value += digit;
     }
-    *hexdigit = num2;
+    *hexdigit = value;
     return true;
   }
   
@@ -773,26 +770,26 @@ internal partial class Module1 {
     if (size > 8u || buffer == null || hexdigit == null) {
       return false;
     }
-    for (uint num = 0u; num < size; num++) {
-      if (isxdigit(*(buffer + num)) == 0) {
+    for (uint i = 0u; i < size; i++) {
+      if (isxdigit(*(buffer + i)) == 0) {
         return false;
       }
     }
-    uint num2 = 0u;
-    for (uint num = 0u; num < size; num++) {
-      num2 *= 16u;
-      int num3 = toupper(*(buffer + num));
-      int num4;
-      if (Module1.IsDigit(num3)) {
-        num4 = 48;
+    uint value = 0u;
+    for (uint i = 0u; i < size; i++) {
+      value *= 16u;
+      int c = toupper(*(buffer + i));
+      int offset;
+      if (Module1.IsDigit(c)) {
+        offset = 48;
       }
       else {
-        num4 = 55;
+        offset = 55;
       }
-      byte b = (byte)(num3 - num4);
-      num2 += b;
+      byte digit = (byte)(c - offset);
+      value += digit;
     }
-    *hexdigit = num2;
+    *hexdigit = value;
     return true;
   }
   
@@ -803,144 +800,144 @@ internal partial class Module1 {
     }
     // There is no length limit here, so strings longer than eight digits drop their high digits
     // through uint wraparound. An empty string gives 0 and returns true.
-    uint num3 = strlen(str);
-    for (uint num = 0u; num < num3; num++) {
-      if (isxdigit(*(str + num)) == 0) {
+    uint len = strlen(str);
+    for (uint i = 0u; i < len; i++) {
+      if (isxdigit(*(str + i)) == 0) {
         return false;
       }
     }
-    uint num2 = 0u;
-    for (uint num = 0u; num < num3; num++) {
-      num2 *= 16u;
-      int num4 = toupper(*(str + num));
-      int num5;
-      if (Module1.IsDigit(num4)) {
-        num5 = 48;
+    uint value = 0u;
+    for (uint i = 0u; i < len; i++) {
+      value *= 16u;
+      int c = toupper(*(str + i));
+      int offset;
+      if (Module1.IsDigit(c)) {
+        offset = 48;
       }
       else {
-        num5 = 55;
+        offset = 55;
       }
-      byte b = (byte)(num4 - num5);
-      num2 += b;
+      byte digit = (byte)(c - offset);
+      value += digit;
     }
-    *hexdigit = num2;
+    *hexdigit = value;
     return true;
   }
   
   internal static unsafe uint compilaFacility(sbyte* strASCII, byte* strX29, uint strX29Size) {
     if (strASCII != null && strX29 != null) {
-      int num = (int)strlen(strASCII);
+      int len = (int)strlen(strASCII);
       // Odd lengths return 0, so each output byte always takes one high and one low nibble. Output
       // stops at strX29Size bytes, and the return value is the number of bytes written. For
       // example, "0A1B" gives 0x0A, 0x1B and returns 2.
-      if (num % 2 > 0) {
+      if (len % 2 > 0) {
         return 0u;
       }
-      for (int num2 = 0; num2 < num; num2++) {
-        if (isxdigit(*(strASCII + num2)) == 0) {
+      for (int i = 0; i < len; i++) {
+        if (isxdigit(*(strASCII + i)) == 0) {
           return 0u;
         }
       }
-      uint num3 = 0u;
-      for (int i = 0; i < num && num3 < strX29Size; i += 2) {
+      uint count = 0u;
+      for (int i = 0; i < len && count < strX29Size; i += 2) {
         int high = toupper(*(strASCII + i));
-        int num4;
+        int highOffset;
         if (Module1.IsDigit(high)) {
-          num4 = 48;
+          highOffset = 48;
         }
         else {
-          num4 = 55;
+          highOffset = 55;
         }
-        byte b = (byte)(high - num4);
-        byte b2;
-        if (i + 1 < num) {
+        byte highNibble = (byte)(high - highOffset);
+        byte lowNibble;
+        if (i + 1 < len) {
           int low = toupper(*(strASCII + (i + 1)));
-          int num5;
+          int lowOffset;
           if (Module1.IsDigit(low)) {
-            num5 = 48;
+            lowOffset = 48;
           }
           else {
-            num5 = 55;
+            lowOffset = 55;
           }
-          b2 = (byte)(low - num5);
+          lowNibble = (byte)(low - lowOffset);
         }
         else {
-          b2 = 0;
+          lowNibble = 0;
         }
-        *(strX29 + num3) = (byte)(b * 16 + b2);
-        num3 += 1u;
+        *(strX29 + count) = (byte)(highNibble * 16 + lowNibble);
+        count += 1u;
       }
-      return num3;
+      return count;
     }
     return 0u;
   }
   
   internal static unsafe double AtoF(sbyte* pFloat, int* pDecimals) {
-    uint num = strlen(pFloat);
-    double num2 = 0.0;
-    bool flag = false;
-    bool flag3 = false;
-    int num3 = 1;
-    double num4 = 10;
-    int num5 = 0;
-    for (uint num6 = 0u; num6 < num; num6 += 1u) {
-      sbyte b = *(pFloat + num6);
-      if (!Module1.IsDigit((int)b)) {
-        if (b == 43) {
-          if (!flag) {
-            flag = true;
+    uint len = strlen(pFloat);
+    double value = 0.0;
+    bool signSeen = false;
+    bool pointSeen = false;
+    int sign = 1;
+    double divisor = 10;
+    int decimals = 0;
+    for (uint i = 0u; i < len; i += 1u) {
+      sbyte c = *(pFloat + i);
+      if (!Module1.IsDigit(c)) {
+        if (c == 43) {
+          if (!signSeen) {
+            signSeen = true;
           }
           else {
-            num2 = 0.0;
+            value = 0.0;
             break;
           }
         }
-        else if (b == 45) {
-          if (!flag) {
-            flag = true;
-            num3 = -1;
+        else if (c == 45) {
+          if (!signSeen) {
+            signSeen = true;
+            sign = -1;
           }
           else {
-            num2 = 0.0;
+            value = 0.0;
             break;
           }
         }
-        else if (b == 46) {
-          if (!flag3) {
-            flag3 = true;
+        else if (c == 46) {
+          if (!pointSeen) {
+            pointSeen = true;
           }
           else {
-            num2 = 0.0;
+            value = 0.0;
             break;
           }
         }
-        else if (b == 32 || b == 9) {
+        else if (c == 32 || c == 9) {
           // Spaces and tabs are allowed only before any sign or decimal point. On any invalid
           // character the result falls back to 0 rather than reporting an error. pDecimals
           // receives the number of digits after the point.
-          if (flag || flag3) {
-            num2 = 0.0;
+          if (signSeen || pointSeen) {
+            value = 0.0;
             break;
           }
         }
         else {
-          num2 = 0.0;
+          value = 0.0;
           break;
         }
       }
-      else if (flag3) {
-        num2 += (double)(b - 48) / (double)num4;
-        num4 *= 10;
-        num5++;
+      else if (pointSeen) {
+        value += (c - 48) / divisor;
+        divisor *= 10;
+        decimals++;
       }
       else {
-        num2 = num2 * 10.0 + (double)b - 48.0;
+        value = value * 10.0 + c - 48.0;
       }
     }
     if (pDecimals != null) {
-      *pDecimals = num5;
+      *pDecimals = decimals;
     }
-    double result = (double)num3 * num2;
+    double result = sign * value;
     return result;
   }
   
@@ -951,33 +948,33 @@ internal partial class Module1 {
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool AtoF(sbyte* pString, double* pFloat) {
     *pFloat = 0.0;
-    bool flag = false;
-    int num = 1;
-    bool flag2 = false;
-    double num2 = 10;
-    for (uint num3 = 0u; num3 < strlen(pString); num3 += 1u) {
-      sbyte b = *(pString + num3);
-      if (!Module1.IsDigit((int)b)) {
-        if (b == 43) {
-          if (!flag) {
-            flag = true;
+    bool signSeen = false;
+    int sign = 1;
+    bool pointSeen = false;
+    double divisor = 10;
+    for (uint i = 0u; i < strlen(pString); i += 1u) {
+      sbyte c = *(pString + i);
+      if (!Module1.IsDigit(c)) {
+        if (c == 43) {
+          if (!signSeen) {
+            signSeen = true;
           }
           else {
             return false;
           }
         }
-        else if (b == 45) {
-          if (!flag) {
-            flag = true;
-            num = -1;
+        else if (c == 45) {
+          if (!signSeen) {
+            signSeen = true;
+            sign = -1;
           }
           else {
             return false;
           }
         }
-        else if (b == 46) {
-          if (!flag2) {
-            flag2 = true;
+        else if (c == 46) {
+          if (!pointSeen) {
+            pointSeen = true;
           }
           else {
             return false;
@@ -987,15 +984,15 @@ internal partial class Module1 {
           return false;
         }
       }
-      else if (flag2) {
-        *pFloat += (double)(b - 48) / (double)num2;
-        num2 *= 10;
+      else if (pointSeen) {
+        *pFloat += (c - 48) / divisor;
+        divisor *= 10;
       }
       else {
-        *pFloat = *pFloat * 10.0 + (double)b - 48.0;
+        *pFloat = *pFloat * 10.0 + c - 48.0;
       }
     }
-    *pFloat *= (double)num;
+    *pFloat *= sign;
     return true;
   }
   
@@ -1005,31 +1002,31 @@ internal partial class Module1 {
       return false;
     }
     *value = 0;
-    uint num = strlen(str);
-    if (num < 1u) {
+    uint len = strlen(str);
+    if (len < 1u) {
       return false;
     }
-    for (uint num2 = 0u; num2 < num; num2 += 1u) {
-      int num3 = *(str + num2);
-      if (!Module1.IsDigit(num3) && num3 != 45 && num3 != 43) {
+    for (uint i = 0u; i < len; i += 1u) {
+      int c = *(str + i);
+      if (!Module1.IsDigit(c) && c != 45 && c != 43) {
         return false;
       }
       // A sign is allowed only as the first character. The later zero check rejects strings such
       // as "-" or "+" that atol reads as 0, while "0" still passes.
-      if ((num3 == 45 || num3 == 43) && num2 != 0u) {
+      if ((c == 45 || c == 43) && i != 0u) {
         return false;
       }
     }
     bool result;
-    int num4 = atol(str);
-    if (num4 < -128 || num4 > 127) {
+    int number = atol(str);
+    if (number < -128 || number > 127) {
       result = false;
     }
-    else if (num4 == 0 && num == 1u && *str != 48) {
+    else if (number == 0 && len == 1u && *str != 48) {
       result = false;
     }
     else {
-      *value = (sbyte)num4;
+      *value = (sbyte)number;
       result = true;
     }
     return result;
@@ -1040,25 +1037,25 @@ internal partial class Module1 {
     bool result;
     if (str != null && value != null) {
       *value = 0;
-      uint num = strlen(str);
+      uint len = strlen(str);
       // Accepts one to three digits only, so no sign is allowed, and "256" to "999" fail the range
       // check.
-      if (num > 3u || num < 1u) {
+      if (len > 3u || len < 1u) {
         result = false;
       }
       else if (!Module1.IsDigit(str)) {
         result = false;
       }
       else {
-        int num2 = atoi(str);
-        if (num2 < 0 || num2 > 255) {
+        int number = atoi(str);
+        if (number < 0 || number > 255) {
           result = false;
         }
-        else if (num2 == 0 && num != 1u && *str != 48) {
+        else if (number == 0 && len != 1u && *str != 48) {
           result = false;
         }
         else {
-          *value = (byte)num2;
+          *value = (byte)number;
           result = true;
         }
       }
