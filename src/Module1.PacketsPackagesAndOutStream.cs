@@ -12,24 +12,24 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void UpdateIp4Checksum(cIP4HDR* header)
 	{
-		ulong num = (ulong)(65535 - *(ushort*)((byte*)header + 10));
+		ulong sum = (ulong)(65535 - *(ushort*)((byte*)header + 10));
 		uint* ptr = (uint*)header;
 		// The low nibble of the first byte is the header length in 32-bit words. Exactly that many
 		// dwords are summed, e.g. 5 words for a 20-byte header with no options.
-		uint num2 = (uint)(*(byte*)header & 15);
-		while (num2-- > 0u)
+		uint words = (uint)(*(byte*)header & 15);
+		while (words-- > 0u)
 		{
-			num += *ptr;
+			sum += *ptr;
 			ptr++;
 		}
 		// Folds carries back into the low 16 bits until none remain. Dword sums can carry well
 		// past 16 bits, so one fold is not enough. Example: 0x2FFFE folds to 0xFFFE + 2 = 0x10000,
 		// then to 1.
-		while (num >> 16 != 0)
+		while (sum >> 16 != 0)
 		{
-			num = (num & 65535) + (num >> 16);
+			sum = (sum & 65535) + (sum >> 16);
 		}
-		*(ushort*)((byte*)header + 10) = (ushort)~num;
+		*(ushort*)((byte*)header + 10) = (ushort)~sum;
 	}
 
 	/// <summary>
@@ -39,19 +39,19 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsIp4ChecksumValid(cIP4HDR* header)
 	{
-		ulong num = 0uL;
+		ulong sum = 0uL;
 		uint* ptr = (uint*)header;
-		uint num2 = (uint)(*(byte*)header & 15);
-		while (num2-- > 0u)
+		uint words = (uint)(*(byte*)header & 15);
+		while (words-- > 0u)
 		{
-			num += *ptr;
+			sum += *ptr;
 			ptr++;
 		}
-		while (num >> 16 != 0)
+		while (sum >> 16 != 0)
 		{
-			num = (num & 65535) + (num >> 16);
+			sum = (sum & 65535) + (sum >> 16);
 		}
-		return num == 65535;
+		return sum == 65535;
 	}
 
 	/// <summary>
@@ -565,18 +565,18 @@ internal partial class Module1
 		memset((void*)buffer, 0, 1024u);
 		// Seek origin 2 is SEEK_END, so padding goes at the end whatever the current position.
 		fseek(PackageFilePtr, 0, 2);
-		uint num;
-		for (uint remaining = PaddingSize; remaining > 0u; remaining -= num)
+		uint chunk;
+		for (uint remaining = PaddingSize; remaining > 0u; remaining -= chunk)
 		{
 			if (remaining < 1024u)
 			{
-				num = remaining;
+				chunk = remaining;
 			}
 			else
 			{
-				num = 1024u;
+				chunk = 1024u;
 			}
-			if (fwrite((void*)buffer, num, 1u, PackageFilePtr) != 1u)
+			if (fwrite(buffer, chunk, 1u, PackageFilePtr) != 1u)
 			{
 				delete((void*)buffer);
 				return ePKGMNGR_RC.RC_ERROR_CANT_WRITE;
@@ -653,8 +653,8 @@ internal partial class Module1
 
 	internal static unsafe COutStream* WriteIpAddress(COutStream* stream, cIP_Addr* address)
 	{
-		bool flag = !IPAddr_IsIPv4(address);
-		return WriteIpAddress(stream, address, 0, flag);
+		bool zeroPadding = !IPAddr_IsIPv4(address);
+		return WriteIpAddress(stream, address, 0, zeroPadding);
 	}
 
 	/// <summary>
@@ -723,9 +723,9 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void FormatInt(COutStream* stream, int Number)
 	{
-		bool flag = Number < 0;
+		bool negative = Number < 0;
 		FormatUInt(stream, AbsInt(Number));
-		if (flag)
+		if (negative)
 		{
 			PushNumberChar(stream, 45);
 		}
@@ -765,22 +765,22 @@ internal partial class Module1
 	internal static unsafe void FormatUInt(COutStream* stream, uint Number)
 	{
 		ResetNumberBuffer(stream);
-		int num = *(int*)((byte*)stream + 20);
-		while (Number > 0u || num > 0)
+		int minDigits = *(int*)((byte*)stream + 20);
+		while (Number > 0u || minDigits > 0)
 		{
 			uint digit = Number % (uint)(*(int*)((byte*)stream + 24));
 			sbyte ch = DigitToChar(digit);
 			PushNumberChar(stream, ch);
 			Number /= (uint)(*(int*)((byte*)stream + 24));
-			num--;
+			minDigits--;
 		}
 	}
 
 	internal static unsafe void FormatInt64ToBuffer(COutStream* stream, long Number, sbyte* buffer, uint* bufpos)
 	{
-		bool flag = Number < 0L;
+		bool negative = Number < 0L;
 		FormatUInt64ToBuffer(stream, AbsInt64(Number), buffer, bufpos);
-		if (flag)
+		if (negative)
 		{
 			PushBufferChar(buffer, bufpos, 45);
 		}
@@ -793,14 +793,14 @@ internal partial class Module1
 	internal static unsafe void FormatUInt64ToBuffer(COutStream* stream, ulong Number, sbyte* buffer, uint* bufpos)
 	{
 		PushBufferChar(buffer, bufpos, 0);
-		int num = *(int*)((byte*)stream + 20);
-		while (Number > 0uL || num > 0)
+		int minDigits = *(int*)((byte*)stream + 20);
+		while (Number > 0uL || minDigits > 0)
 		{
 			uint digit = (uint)(Number % (uint)(*(int*)((byte*)stream + 24)));
 			sbyte ch = DigitToChar(digit);
 			PushBufferChar(buffer, bufpos, ch);
 			Number /= (uint)(*(int*)((byte*)stream + 24));
-			num--;
+			minDigits--;
 		}
 	}
 
@@ -810,15 +810,15 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void WriteBuffer(COutStream* stream, sbyte* Buffer, uint Length)
 	{
-		uint num = (uint)(*(int*)((byte*)stream + 4) - *(int*)((byte*)stream + 8));
-		uint num2 = Length;
-		if (num2 > num)
+		uint room = (uint)(*(int*)((byte*)stream + 4) - *(int*)((byte*)stream + 8));
+		uint count = Length;
+		if (count > room)
 		{
-			num2 = num;
+			count = room;
 			*((sbyte*)stream + 12) = 1;
 		}
-		memcpy((void*)(*(sbyte**)((byte*)stream + 72) + *(int*)((byte*)stream + 8)), (void*)Buffer, num2);
-		*(int*)((byte*)stream + 8) += (int)num2;
+		memcpy(*(sbyte**)((byte*)stream + 72) + *(int*)((byte*)stream + 8), Buffer, count);
+		*(int*)((byte*)stream + 8) += (int)count;
 	}
 
 	internal static unsafe void WriteBufferChar(COutStream* stream, sbyte C)
@@ -828,19 +828,19 @@ internal partial class Module1
 
 	internal static unsafe void WriteBufferRaw(COutStream* stream, sbyte* Buffer, uint Length)
 	{
-		for (uint num = 0u; num < Length; num++)
+		for (uint i = 0u; i < Length; i++)
 		{
-			WriteBufferChar(stream, Buffer[num]);
+			WriteBufferChar(stream, Buffer[i]);
 		}
 	}
 
 	internal static unsafe COutStream* WriteRepeated(COutStream* stream, sbyte C, uint Numb)
 	{
-		uint num = Numb;
-		while (num > 0u)
+		uint remaining = Numb;
+		while (remaining > 0u)
 		{
 			WriteBufferChar(stream, C);
-			num -= 1u;
+			remaining -= 1u;
 		}
 		return stream;
 	}
@@ -852,28 +852,28 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void WriteField(COutStream* stream, sbyte* String)
 	{
-		uint num = strlen(String);
-		uint num2 = AbsInt(*(int*)((byte*)stream + 16));
-		if (num2 == 0u)
+		uint len = strlen(String);
+		uint width = AbsInt(*(int*)((byte*)stream + 16));
+		if (width == 0u)
 		{
-			WriteBuffer(stream, String, num);
+			WriteBuffer(stream, String, len);
 		}
-		else if (num2 < num)
+		else if (width < len)
 		{
-			WriteBuffer(stream, String, num2);
+			WriteBuffer(stream, String, width);
 		}
 		else
 		{
-			uint length = num2 - num;
+			uint length = width - len;
 			if (*(int*)((byte*)stream + 16) < 0)
 			{
-				WriteBuffer(stream, String, num);
+				WriteBuffer(stream, String, len);
 				WriteRepeated(stream, 32, length);
 			}
 			else
 			{
 				WriteRepeated(stream, 32, length);
-				WriteBuffer(stream, String, num);
+				WriteBuffer(stream, String, len);
 			}
 		}
 	}
@@ -883,28 +883,28 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void WriteFieldRaw(COutStream* stream, sbyte* String)
 	{
-		uint num = strlen(String);
-		uint num2 = AbsInt(*(int*)((byte*)stream + 16));
-		if (num2 == 0u)
+		uint len = strlen(String);
+		uint width = AbsInt(*(int*)((byte*)stream + 16));
+		if (width == 0u)
 		{
-			WriteBufferRaw(stream, String, num);
+			WriteBufferRaw(stream, String, len);
 		}
-		else if (num2 < num)
+		else if (width < len)
 		{
-			WriteBufferRaw(stream, String, num2);
+			WriteBufferRaw(stream, String, width);
 		}
 		else
 		{
-			uint length = num2 - num;
+			uint length = width - len;
 			if (*(int*)((byte*)stream + 16) < 0)
 			{
-				WriteBufferRaw(stream, String, num);
+				WriteBufferRaw(stream, String, len);
 				WriteRepeated(stream, 32, length);
 			}
 			else
 			{
 				WriteRepeated(stream, 32, length);
-				WriteBufferRaw(stream, String, num);
+				WriteBufferRaw(stream, String, len);
 			}
 		}
 	}
@@ -1122,16 +1122,16 @@ internal partial class Module1
 		{
 			WriteSpaces(stream, (uint)(iFieldWidth - 17));
 		}
-		byte* ptr = GetMacBytes(address);
-		uint num = 0u;
-		while (num < 6u)
+		byte* bytes = GetMacBytes(address);
+		uint i = 0u;
+		while (i < 6u)
 		{
-			if (num > 0u)
+			if (i > 0u)
 			{
 				WriteChar(stream, 45);
 			}
-			WriteHex(stream, (uint)ptr[num], 2, 2u);
-			num += 1u;
+			WriteHex(stream, bytes[i], 2, 2u);
+			i += 1u;
 		}
 		if (-iFieldWidth > 17)
 		{
@@ -1146,11 +1146,11 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void DispStringCentered(COutStream* Stream, sbyte* String, uint ProvidedSpace, sbyte PaddingChar)
 	{
-		uint num = Math.Min(strlen(String), ProvidedSpace);
-		uint num2 = (ProvidedSpace - num) / 2u;
-		uint length = ProvidedSpace - num - num2;
-		WriteRepeated(Stream, PaddingChar, num2);
-		WriteString(Stream, String, (int)num);
+		uint len = Math.Min(strlen(String), ProvidedSpace);
+		uint before = (ProvidedSpace - len) / 2u;
+		uint length = ProvidedSpace - len - before;
+		WriteRepeated(Stream, PaddingChar, before);
+		WriteString(Stream, String, (int)len);
 		WriteRepeated(Stream, PaddingChar, length);
 	}
 
@@ -1161,17 +1161,17 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void DispStringWithPadding(COutStream* Stream, sbyte* String, sbyte PaddingChar, uint PaddingBefore, uint TotalSpace)
 	{
-		uint num = strlen(String);
+		uint used = strlen(String);
 		if (PaddingBefore > 0u)
 		{
-			num += PaddingBefore + 1u;
+			used += PaddingBefore + 1u;
 		}
-		uint num2 = TotalSpace - 1u;
-		if (num > num2)
+		uint space = TotalSpace - 1u;
+		if (used > space)
 		{
-			num = num2;
+			used = space;
 		}
-		uint length = num2 - num;
+		uint length = space - used;
 		WriteChar(WriteRepeated(Stream, PaddingChar, PaddingBefore), 32);
 		WriteChar(WriteString(Stream, String), 32);
 		WriteRepeated(Stream, PaddingChar, length);
@@ -1269,7 +1269,7 @@ internal partial class Module1
 		}
 		else
 		{
-			int num = abs(secondsOFFSET);
+			int seconds = abs(secondsOFFSET);
 			sbyte c;
 			if (secondsOFFSET >= 0)
 			{
@@ -1279,29 +1279,29 @@ internal partial class Module1
 			{
 				c = 45;
 			}
-			WriteUInt(WriteChar(WriteUInt(WriteChar(Stream, c), (uint)num / 3600u, 2, 2u), 58), (uint)num / 60u % 60u, 2, 2u);
+			WriteUInt(WriteChar(WriteUInt(WriteChar(Stream, c), (uint)seconds / 3600u, 2, 2u), 58), (uint)seconds / 60u % 60u, 2, 2u);
 		}
 	}
 
 	internal static unsafe void DispIpAddress(COutStream* Stream, uint value, int zero_padding)
 	{
-		int num = 3;
-		while (num >= 0)
+		int index = 3;
+		while (index >= 0)
 		{
-			byte value2 = (byte)(value >> 8 * num);
+			byte octet = (byte)(value >> 8 * index);
 			if (zero_padding != 0)
 			{
-				WriteUInt(Stream, (uint)value2, 3, 3u);
+				WriteUInt(Stream, octet, 3, 3u);
 			}
 			else
 			{
-				WriteUInt(Stream, (uint)value2);
+				WriteUInt(Stream, octet);
 			}
-			if (num != 0)
+			if (index != 0)
 			{
 				WriteChar(Stream, 46);
 			}
-			num--;
+			index--;
 		}
 	}
 
@@ -1311,15 +1311,15 @@ internal partial class Module1
 		{
 			WriteSpaces(Stream, (uint)(iFieldWidth - 17));
 		}
-		uint num = 0u;
-		while (num < 6u)
+		uint i = 0u;
+		while (i < 6u)
 		{
-			if (num > 0u)
+			if (i > 0u)
 			{
 				WriteChar(Stream, 45);
 			}
-			WriteHex(Stream, (uint)value[num], 2, 2u);
-			num += 1u;
+			WriteHex(Stream, value[i], 2, 2u);
+			i += 1u;
 		}
 		if (-iFieldWidth > 17)
 		{
@@ -1332,15 +1332,15 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void DispHwAddress(COutStream* Stream, byte* value, uint octetNumb)
 	{
-		uint num = 0u;
-		while (num < octetNumb)
+		uint i = 0u;
+		while (i < octetNumb)
 		{
-			if (num > 0u)
+			if (i > 0u)
 			{
 				WriteChar(Stream, 45);
 			}
-			WriteHex(Stream, (uint)value[num], 2, 2u);
-			num += 1u;
+			WriteHex(Stream, value[i], 2, 2u);
+			i += 1u;
 		}
 	}
 }
