@@ -157,7 +157,7 @@ namespace pkglistw
                 uint fileLength = Module1.GetStreamFileLength(fp);
                 CFileHeader_PackageFile header;
                 Module1.ClearFileHeader(&header);
-                if (fileLength < 74u || Module1.fread(&header, 74u, 1u, fp) != 1u)
+                if (fileLength < sizeof(CFileHeader_PackageFile) || Module1.fread(&header, (uint)sizeof(CFileHeader_PackageFile), 1u, fp) != 1u)
                 {
                     return path + " is not a package file: it is shorter than a file header";
                 }
@@ -167,13 +167,13 @@ namespace pkglistw
                 Module1.GetFileHeaderMagic(&header, magic, 7u);
                 magic[6] = 0;
                 this.fileLabel.Text = string.Format("{0}   magic {1}, file length {2}, data length {3}, CRC {4:X4}", path, new string(magic), Module1.GetFileHeaderFileLength(&header), Module1.GetFileHeaderDataLength(&header), Module1.GetFileHeaderCrc(&header));
-                long offset = 74;
-                while (offset + 102 <= fileLength)
+                long offset = sizeof(CFileHeader_PackageFile);
+                while (offset + sizeof(CFileHeader_PackageBlock) <= fileLength)
                 {
                     CFileHeader_PackageBlock block;
                     Module1.ClearBlockHeader(&block);
                     Module1.fseek(fp, (int)offset, 0);
-                    Module1.fread(&block, 102u, 1u, fp);
+                    Module1.fread(&block, (uint)sizeof(CFileHeader_PackageBlock), 1u, fp);
                     Module1.GetBlockHeaderName(&block, name, 82u);
                     sBLOCKDATETIME dateTime;
                     Module1.GetBlockHeaderDateTime(&block, &dateTime);

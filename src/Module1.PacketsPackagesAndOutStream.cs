@@ -113,7 +113,7 @@ internal partial class Module1
 
 	internal static unsafe int CompareIpv6(cIPv6_Addr* address, cIPv6_Addr* other)
 	{
-		return memcmp((void*)address, (void*)other, 16u);
+		return memcmp(address, other, (uint)sizeof(cIPv6_Addr));
 	}
 
 	/// <summary>
@@ -172,7 +172,7 @@ internal partial class Module1
 	{
 		if (addressPtr != null)
 		{
-			memmove((void*)address, addressPtr, 16u);
+			memmove(address, addressPtr, (uint)sizeof(cIPv6_Addr));
 		}
 	}
 
@@ -373,7 +373,7 @@ internal partial class Module1
 
 	internal static unsafe void ClearPkgInfo(sPKGLIST_PKGINFO* info)
 	{
-		memset((void*)info, 0, 276u);
+		memset(info, 0, (uint)sizeof(sPKGLIST_PKGINFO));
 	}
 
 	/// <summary>
@@ -401,12 +401,12 @@ internal partial class Module1
 
 	internal static unsafe void ClearBlockInfo(sPKGLIST_BLOCKINFO* info)
 	{
-		memset((void*)info, 0, 540u);
+		memset(info, 0, (uint)sizeof(sPKGLIST_BLOCKINFO));
 	}
 
 	internal static unsafe void ClearFileHeader(CFileHeader_PackageFile* header)
 	{
-		memset((void*)header, 0, 74u);
+		memset(header, 0, (uint)sizeof(CFileHeader_PackageFile));
 	}
 
 	internal static unsafe uint GetFileHeaderFileLength(CFileHeader_PackageFile* header)
@@ -451,7 +451,7 @@ internal partial class Module1
 
 	internal static unsafe void ClearBlockHeader(CFileHeader_PackageBlock* header)
 	{
-		memset((void*)header, 0, 102u);
+		memset(header, 0, (uint)sizeof(CFileHeader_PackageBlock));
 	}
 
 	internal static unsafe ushort GetBlockHeaderType(CFileHeader_PackageBlock* header)
@@ -529,7 +529,7 @@ internal partial class Module1
 
 	internal static unsafe void GetBlockHeaderDateTime(CFileHeader_PackageBlock* header, sBLOCKDATETIME* pDateTime)
 	{
-		memcpy((void*)pDateTime, (void*)((byte*)header + 87), 7u);
+		memcpy(pDateTime, (byte*)header + 87, (uint)sizeof(sBLOCKDATETIME));
 	}
 
 	internal static unsafe uint GetStreamFileLength(_iobuf* fp)
@@ -539,7 +539,7 @@ internal partial class Module1
 
 	internal static unsafe void ClearFileInfo(sPKGMAK_FILEINFO* info)
 	{
-		memset((void*)info, 0, 532u);
+		memset(info, 0, (uint)sizeof(sPKGMAK_FILEINFO));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
