@@ -7,115 +7,115 @@ internal partial class Module1
 {
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int memcmp(void* p0, void* p1, uint p2);
+    public unsafe static extern int memcmp(void* buf1, void* buf2, uint count);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern uint _byteswap_ulong(uint p0);
+    public static extern uint _byteswap_ulong(uint value);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern uint strlen(sbyte* p0);
+    public unsafe static extern uint strlen(sbyte* str);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern ushort _byteswap_ushort(ushort p0);
+    public static extern ushort _byteswap_ushort(ushort value);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void* memset(void* p0, int p1, uint p2);
+    public unsafe static extern void* memset(void* dest, int c, uint count);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void* memcpy(void* p0, void* p1, uint p2);
+    public unsafe static extern void* memcpy(void* dest, void* src, uint count);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void* memmove(void* p0, void* p1, uint p2);
+    public unsafe static extern void* memmove(void* dest, void* src, uint count);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern uint strcspn(sbyte* p0, sbyte* p1);
+    public unsafe static extern uint strcspn(sbyte* str, sbyte* charSet);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern int isxdigit(int p0);
+    public static extern int isxdigit(int c);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern int toupper(int p0);
+    public static extern int toupper(int c);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern int isalnum(int p0);
+    public static extern int isalnum(int c);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int atoi(sbyte* p0);
+    public unsafe static extern int atoi(sbyte* str);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int strncmp(sbyte* p0, sbyte* p1, uint p2);
+    public unsafe static extern int strncmp(sbyte* str1, sbyte* str2, uint count);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte* strcpy(sbyte* p0, sbyte* p1);
+    public unsafe static extern sbyte* strcpy(sbyte* dest, sbyte* src);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte* strncpy(sbyte* p0, sbyte* p1, uint p2);
+    public unsafe static extern sbyte* strncpy(sbyte* dest, sbyte* src, uint count);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern _iobuf* fopen(sbyte* p0, sbyte* p1);
+    public unsafe static extern _iobuf* fopen(sbyte* filename, sbyte* mode);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+    public unsafe static extern uint fread(void* buffer, uint size, uint count, _iobuf* stream);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int fseek(_iobuf* p0, int p1, int p2);
+    public unsafe static extern int fseek(_iobuf* stream, int offset, int origin);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
+    public unsafe static extern uint fwrite(void* buffer, uint size, uint count, _iobuf* stream);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int fclose(_iobuf* p0);
+    public unsafe static extern int fclose(_iobuf* stream);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int fileno(_iobuf* p0);
+    public unsafe static extern int fileno(_iobuf* stream);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern int abs(int p0);
+    public static extern int abs(int n);
 
     [DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern tm* _localtime64(long* p0);
+    public unsafe static extern tm* _localtime64(long* time);
 
     [DllImport("msvcrt.dll", EntryPoint = "_strnicmp", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern int strnicmp(sbyte* p0, sbyte* p1, uint p2);
+    public unsafe static extern int strnicmp(sbyte* str1, sbyte* str2, uint count);
 
     [DllImport("msvcrt.dll", EntryPoint = "strchr", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte* CrtStrChr(sbyte* p0, int p1);
+    public unsafe static extern sbyte* CrtStrChr(sbyte* str, int c);
 
     [DllImport("msvcrt.dll", EntryPoint = "strstr", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern sbyte* CrtStrStr(sbyte* p0, sbyte* p1);
+    public unsafe static extern sbyte* CrtStrStr(sbyte* str, sbyte* subStr);
 
     [DllImport("msvcrt.dll", EntryPoint = "malloc", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void* @new(uint p0);
+    public unsafe static extern void* @new(uint size);
 
     [DllImport("msvcrt.dll", EntryPoint = "free", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    public unsafe static extern void delete(void* p0);
+    public unsafe static extern void delete(void* block);
 
     /// <summary>
     /// A prefix length above maxBits is clamped to maxBits. It is stored in one byte, so the value

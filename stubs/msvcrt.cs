@@ -27,13 +27,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Compares n bytes with ASCII letters folded to lower case: negative, 0 or positive.
+    /// Compares count bytes with ASCII letters folded to lower case: negative, 0 or positive.
     /// </summary>
-    internal unsafe static int memicmp(void* p0, void* p1, uint n)
+    internal unsafe static int memicmp(void* buf1, void* buf2, uint count)
     {
-        byte* a = (byte*)p0;
-        byte* b = (byte*)p1;
-        for (uint i = 0; i < n; i++)
+        byte* a = (byte*)buf1;
+        byte* b = (byte*)buf2;
+        for (uint i = 0; i < count; i++)
         {
             int ca = (a[i] >= 'A' && a[i] <= 'Z') ? a[i] + 32 : a[i];
             int cb = (b[i] >= 'A' && b[i] <= 'Z') ? b[i] + 32 : b[i];
