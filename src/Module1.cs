@@ -264,7 +264,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static byte IP4Hdr_GetHeaderLength(cIP4HDR* c)
     {
-        byte result = unchecked((byte)((uint)((byte)(*(byte*)c & 15)) << 2));
+        byte result = (byte)((*(byte*)c & 15) << 2);
         return result;
     }
 
@@ -367,13 +367,13 @@ internal partial class Module1
 
     internal unsafe static void IP4Hdr_SetProtocol(cIP4HDR* c, eIPv4_Protocol prot)
     {
-        *((sbyte*)((byte*)c + 9)) = unchecked((sbyte)(unchecked((int)prot)));
+        *((byte*)c + 9) = (byte)prot;
         return;
     }
 
     internal unsafe static eIPv4_Protocol IP4Hdr_GetProtocol(cIP4HDR* c)
     {
-        eIPv4_Protocol result = unchecked((eIPv4_Protocol)(unchecked(*((byte*)c + 9))));
+        eIPv4_Protocol result = (eIPv4_Protocol)(*((byte*)c + 9));
         return result;
     }
 
@@ -536,13 +536,13 @@ internal partial class Module1
 
     internal unsafe static void IP6Hdr_SetNextHeader(cIP6HDR* c, eIPv6_NextHeader nextHeader)
     {
-        *((sbyte*)((byte*)c + 6)) = unchecked((sbyte)(unchecked((int)nextHeader)));
+        *((byte*)c + 6) = (byte)nextHeader;
         return;
     }
 
     internal unsafe static eIPv6_NextHeader IP6Hdr_GetNextHeader(cIP6HDR* c)
     {
-        eIPv6_NextHeader result = unchecked((eIPv6_NextHeader)(unchecked(*((byte*)c + 6))));
+        eIPv6_NextHeader result = (eIPv6_NextHeader)(*((byte*)c + 6));
         return result;
     }
 
@@ -640,7 +640,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static ushort IP6FragHdr_GetFragmentOffset(cIP6HDR_Frag* c)
     {
-        ushort result = unchecked((ushort)(unchecked((long)IP6FragHdr_GetFlagsAndOffset(c)) >> 3));
+        ushort result = (ushort)(IP6FragHdr_GetFlagsAndOffset(c) >> 3);
         return result;
     }
 
@@ -719,7 +719,7 @@ internal partial class Module1
 
     internal unsafe static cIP_Addr.eAddrTypeExt IPAddr_GetTypeExt(cIP_Addr* c)
     {
-        cIP_Addr.eAddrTypeExt result = unchecked((cIP_Addr.eAddrTypeExt)(unchecked((byte)(*((byte*)c + 16) & 15))));
+        cIP_Addr.eAddrTypeExt result = (cIP_Addr.eAddrTypeExt)(*((byte*)c + 16) & 15);
         return result;
     }
 
@@ -1262,11 +1262,11 @@ internal partial class Module1
     {
         if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
-            IP4Hdr_SetProtocol((cIP4HDR*)c, unchecked((eIPv4_Protocol)(unchecked((int)protocolNextHeader))));
+            IP4Hdr_SetProtocol((cIP4HDR*)c, (eIPv4_Protocol)protocolNextHeader);
         }
         else if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
         {
-            IP6Hdr_SetNextHeader((cIP6HDR*)c, unchecked((eIPv6_NextHeader)(unchecked((int)protocolNextHeader))));
+            IP6Hdr_SetNextHeader((cIP6HDR*)c, (eIPv6_NextHeader)protocolNextHeader);
         }
 
         return;
@@ -1277,13 +1277,13 @@ internal partial class Module1
         byte result;
         if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
-            result = unchecked((byte)(int)IP4Hdr_GetProtocol((cIP4HDR*)c));
+            result = (byte)IP4Hdr_GetProtocol((cIP4HDR*)c);
         }
         else
         {
             if (IPxHdr_GetAddrType(c) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
             {
-                result = unchecked((byte)(int)IP6Hdr_GetNextHeader((cIP6HDR*)c));
+                result = (byte)IP6Hdr_GetNextHeader((cIP6HDR*)c);
             }
             else
             {
@@ -1752,7 +1752,7 @@ internal partial class Module1
 
     internal unsafe static eICMP4_TYPE ICMPHdr_GetType(cICMPHDR* c)
     {
-        eICMP4_TYPE result = unchecked((eICMP4_TYPE)(unchecked(*((byte*)c))));
+        eICMP4_TYPE result = (eICMP4_TYPE)(*(byte*)c);
         return result;
     }
 
