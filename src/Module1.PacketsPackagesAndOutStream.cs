@@ -383,15 +383,10 @@ internal partial class Module1
 	[STAThread]
 	internal static int Main(string[] args)
 	{
-		int result;
-		checked
-		{
-			Application.EnableVisualStyles();
-			Application.SetCompatibleTextRenderingDefault(false);
-			Application.Run(new ListForm());
-			result = 0;
-		}
-		return result;
+		Application.EnableVisualStyles();
+		Application.SetCompatibleTextRenderingDefault(false);
+		Application.Run(new ListForm());
+		return 0;
 	}
 
 	internal static unsafe tm* LocalTime64(long* _Time)
