@@ -686,7 +686,7 @@ internal partial class Module1
     {
         int flag;
         // The type is read from the high nibble of byte 16, the same place IPAddr_Reset writes it.
-        if ((byte)(*((byte*)c + 16) >> 4 & 15) == 4)
+        if ((cIP_Addr.eAddrType)(*((byte*)c + 16) >> 4 & 15) == cIP_Addr.eAddrType.cIP_AddrType_IPv4)
         {
             flag = 1;
         }
@@ -704,7 +704,7 @@ internal partial class Module1
     internal unsafe static bool IPAddr_IsIPv6(cIP_Addr* c)
     {
         int flag;
-        if (((byte)(*((byte*)c + 16) >> 4) & 15) == 6)
+        if ((cIP_Addr.eAddrType)(*((byte*)c + 16) >> 4 & 15) == cIP_Addr.eAddrType.cIP_AddrType_IPv6)
         {
             flag = 1;
         }
